@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-namespace ComposeFormParts
+namespace ComponentParts
 {
     /// <summary>
     /// Holds the language and permission list shared by managed forms; derived forms read them on

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-namespace ComposeFormParts
+namespace ComponentParts
 {
     /// <summary>
     /// Base form that maps control names to glossary word codes from XML and fills their texts from
@@ -10,11 +10,11 @@ namespace ComposeFormParts
     /// </summary>
     public class IFrmTemp : IFormManageCompose
     {
-        public RedisOperation.RedisServer rdServer;
+        public RedisService.Redis.RedisServer rdServer;
 
-        public RedisOperation.RedisDatabaseEx rhdb13 = null;     //帐号权限
-        public RedisOperation.RedisDatabaseEx rhdb14 = null;     //参数表 语言参数
-        public RedisOperation.RedisDatabaseEx rhdb15 = null;     //ML_GLOSSARY
+        public RedisService.Redis.RedisDatabaseEx rhdb13 = null;     //帐号权限
+        public RedisService.Redis.RedisDatabaseEx rhdb14 = null;     //参数表 语言参数
+        public RedisService.Redis.RedisDatabaseEx rhdb15 = null;     //ML_GLOSSARY
 
         /// <summary>默认实现的对照表List</summary>
         public List<WordLangMappingModel> listWordLangMapping = new List<WordLangMappingModel>();
@@ -32,7 +32,7 @@ namespace ComposeFormParts
                 strRedisConn = Decrypt("DES_KEY_PLACEHOLDER", strRedisConn); //解密
                 // The null-coalescing only keeps an existing server or database when a field
                 // initializer or earlier code has already set it.
-                this.rdServer = this.rdServer ?? new RedisOperation.RedisServer(strRedisConn, (System.Configuration.ConfigurationManager.AppSettings["RedisIP"] ?? "127.0.0.1"), 6379);//Redis服务器
+                this.rdServer = this.rdServer ?? new RedisService.Redis.RedisServer(strRedisConn, (System.Configuration.ConfigurationManager.AppSettings["RedisIP"] ?? "127.0.0.1"), 6379);//Redis服务器
                 this.rhdb13 = this.rhdb13 ?? rdServer.GetDataBase(13);
                 this.rhdb14 = this.rhdb14 ?? rdServer.GetDataBase(14);
                 this.rhdb15 = this.rhdb15 ?? rdServer.GetDataBase(15);
@@ -92,7 +92,7 @@ namespace ComposeFormParts
             }
             catch (Exception ex)
             {
-                RedisOperation.Log.GetIns().WriteErrorLog(ex, RedisOperation.Log.LogType.Parts, "Parts", null);
+                RedisService.Log.GetIns().WriteErrorLog(ex, RedisService.Log.LogType.Parts, "Parts", null);
             }
         }
 

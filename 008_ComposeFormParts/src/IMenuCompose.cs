@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Windows.Controls;
 
-namespace ComposeFormParts
+namespace ComponentParts
 {
     /// <summary>
     /// Base menu provider: virtual members are no-ops until overridden, and events are raised only

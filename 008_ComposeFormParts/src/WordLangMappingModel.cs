@@ -1,4 +1,4 @@
-namespace ComposeFormParts
+namespace ComponentParts
 {
     /// <summary>词汇因语言别Code,控件名称,词条对应表</summary>
     public class WordLangMappingModel

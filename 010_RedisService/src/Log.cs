@@ -8,7 +8,7 @@ namespace RedisService
     /// Writes timestamped blocks into per-month folders and per-day files under LogPath, split by
     /// LogType.
     /// </summary>
-    internal class Log
+    public class Log
     {
         private object lockHelper = new object();
 
@@ -58,14 +58,8 @@ namespace RedisService
                 // LogPath already ends with a backslash, so appending "\\Log\\..." yields a
                 // doubled separator.
                 string path = LogPath;
-                // Any LogType value outside the three cases leaves path at the root, and the month
-                // folder then sits directly under LogPath.
-                switch (logType)
-                {
-                    case LogType.System: path += "\\Log\\System\\"; break;
-                    case LogType.Error: path += "\\Log\\Error\\"; break;
-                    case LogType.SqlError: path += "\\Log\\SqlError\\"; break;
-                }
+                // Every LogType gets its own folder, named after the value.
+                path += "\\Log\\" + logType + "\\";
                 // Example: a 2024 March 5 call under System writes to
                 // ...\Log\System\202403\2024-03-05.log. The month and day come from two separate
                 // DateTime.Now reads, so a call made exactly at midnight can pair mismatched
@@ -94,14 +88,9 @@ namespace RedisService
             try
             {
                 string path = LogPath;
-                switch (logType)
-                {
-                    // An optional subfolder goes between the type folder and the month folder;
-                    // null skips it, but an empty string adds a lone backslash.
-                    case LogType.System: path += "\\Log\\System\\" + (LogFilePath == null ? "" : LogFilePath + "\\"); break;
-                    case LogType.Error: path += "\\Log\\Error\\" + (LogFilePath == null ? "" : LogFilePath + "\\"); break;
-                    case LogType.SqlError: path += "\\Log\\SqlError\\" + (LogFilePath == null ? "" : LogFilePath + "\\"); break;
-                }
+                // An optional subfolder goes between the type folder and the month folder;
+                // null skips it, but an empty string adds a lone backslash.
+                path += "\\Log\\" + logType + "\\" + (LogFilePath == null ? "" : LogFilePath + "\\");
                 path = path + DateTime.Now.ToString("yyyyMM") + "\\";
                 // The caller's name is prefixed to the date, for example Name_2024-03-05.log, so
                 // the name must not carry its own extension.
@@ -113,6 +102,14 @@ namespace RedisService
             {
 
             }
+        }
+
+        /// <summary>
+        /// 生成错误日志 (Error)
+        /// </summary>
+        public void WriteErrorLog(Exception ex)
+        {
+            WriteErrorLog(ex, LogType.Error);
         }
 
         /// <summary>
@@ -189,6 +186,14 @@ namespace RedisService
         }
 
         /// <summary>
+        /// 读写日志 (System)
+        /// </summary>
+        public void WriteReadmeLog(ArrayList arrMsg)
+        {
+            WriteReadmeLog(arrMsg, LogType.System);
+        }
+
+        /// <summary>
         /// 读写日志
         /// </summary>
         /// <param name="arrMsg">数组消息</param>
@@ -245,13 +250,19 @@ namespace RedisService
         }
 
         /// <summary>
-        /// Only the names select a folder; the numeric values are not used in the path.
+        /// Only the names select a folder; the numeric values are not used in the path. Holds the
+        /// values of every caller of the project's one logger.
         /// </summary>
         public enum LogType
         {
             System = 0,
             Error = 10,
-            SqlError = 20
+            SqlError = 20,
+            DataChange, Handshake, Parts, ServerInfo, Modbus, PostData, 高抛异常, 错误日志,
+            Server, Debug, Database, Business, EveryCycle, Fault, CreateMaterialBarcode, L50, L10,
+            Message_50, 总重量站, Warn, ProgramEx, Attention, Exception, Operation, User, PLC数据交互,
+            NLog, ADMIN_OPERATION, Task, Default, 生产工单, DEV_LOG, 窗口日志, SYS, 插件加载错误信息_10,
+            MenuAuthority, ERROR, DEBUG
         }
     }
 }

@@ -1,5 +1,5 @@
 using BaseData.Common;
-using ComposeFormParts;
+using ComponentParts;
 using System;
 using System.Configuration;
 using System.Windows.Forms;

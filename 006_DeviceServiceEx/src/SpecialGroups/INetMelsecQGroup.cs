@@ -1,5 +1,5 @@
 using DeviceServiceEx.Device;
-using DeviceServiceEx.NetWork.ReceiveEvent;
+using static DeviceServiceEx.NetWork.ReceiveEvent;
 using System.Collections.Generic;
 
 

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Group = RedisService.DeviceItem.Group;
 
 namespace RedisService.Redis
 {

@@ -17,6 +17,15 @@ namespace RedisService.Redis
         }
 
         /// <summary>
+        /// Connects to IP:Port; conns carries further connection options (password, timeouts)
+        /// and may be empty.
+        /// </summary>
+        public RedisServer(string conns, string IP, int Port)
+        {
+            Connect(IP + ":" + Port + (string.IsNullOrEmpty(conns) ? "" : "," + conns));
+        }
+
+        /// <summary>
         /// 连接实例
         /// </summary>
         private void Connect(string IP)

@@ -1,14 +1,14 @@
 using System.Windows.Controls;
 
-namespace ComposeFormParts
+namespace ComponentParts
 {
     /// <summary>
     /// WPF user control base whose language and menu-login hooks do nothing until a derived control
     /// overrides them.
     /// </summary>
-    public class IControlCompose: System.Windows.Controls.UserControl
+    public class ICustomCompose: System.Windows.Controls.UserControl
     {
-        public IControlCompose()
+        public ICustomCompose()
         {
         }
         public virtual void IMenuLogin(IMenuCompose IMenuAuth)
