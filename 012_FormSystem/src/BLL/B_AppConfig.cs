@@ -1,5 +1,5 @@
 using AutoScale.Model;
-using FilesOperation;
+using RedisService;
 using FormSystem.Common;
 using FormSystem.DAL;
 using System.Data;

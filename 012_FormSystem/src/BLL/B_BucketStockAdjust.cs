@@ -1,4 +1,4 @@
-using FilesOperation;
+using RedisService;
 using FormSystem.DAL;
 using FormSystem.Model;
 using System;

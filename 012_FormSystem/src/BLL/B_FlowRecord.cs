@@ -1,4 +1,4 @@
-using FilesOperation;
+using RedisService;
 using FormSystem.Common;
 using FormSystem.DAL;
 using System;

@@ -482,7 +482,7 @@ namespace FormSystem.BLL
             }
             catch(Exception ex)
             {
-                FilesOperation.Log.GetIns().WriteErrorLog(ex, FilesOperation.Log.LogType.ADMIN_OPERATION);
+                RedisService.Log.GetIns().WriteErrorLog(ex, RedisService.Log.LogType.ADMIN_OPERATION);
                 // An empty string means the read failed, so callers cannot tell a failure apart
                 // from a part that has no bucket number.
                 return string.Empty;

@@ -1,6 +1,6 @@
 using FormSystem.DAL;
 using FormSystem.Model;
-using FilesOperation;
+using RedisService;
 using System;
 using System.Data;
 

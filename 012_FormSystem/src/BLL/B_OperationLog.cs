@@ -28,7 +28,7 @@ namespace FormSystem.BLL
             }
             catch (Exception ex)
             {
-                FilesOperation.Log.GetIns().WriteErrorLog(ex, FilesOperation.Log.LogType.ADMIN_OPERATION);
+                RedisService.Log.GetIns().WriteErrorLog(ex, RedisService.Log.LogType.ADMIN_OPERATION);
             }
         }
         /// <summary>
@@ -45,7 +45,7 @@ namespace FormSystem.BLL
             {
                 // Failures are logged, not thrown; the caller gets no signal that the entry was
                 // lost.
-                FilesOperation.Log.GetIns().WriteErrorLog(ex, FilesOperation.Log.LogType.ADMIN_OPERATION);
+                RedisService.Log.GetIns().WriteErrorLog(ex, RedisService.Log.LogType.ADMIN_OPERATION);
             }
         }
 

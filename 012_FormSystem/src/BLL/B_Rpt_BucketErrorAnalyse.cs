@@ -47,7 +47,7 @@ namespace FormSystem.BLL
             }
             catch ( Exception ex )
             {
-                FilesOperation.Log.GetIns( ).WriteErrorLog( ex, FilesOperation.Log.LogType.ADMIN_OPERATION );
+                RedisService.Log.GetIns( ).WriteErrorLog( ex, RedisService.Log.LogType.ADMIN_OPERATION );
                 // On failure this returns a table with no columns, unlike the normal result, so
                 // binding code must handle missing TankNo and TankName.
                 return new DataTable( );
@@ -73,7 +73,7 @@ namespace FormSystem.BLL
             catch ( Exception ex )
 
             {
-                FilesOperation.Log.GetIns( ).WriteErrorLog ( ex, FilesOperation.Log.LogType.ADMIN_OPERATION );
+                RedisService.Log.GetIns( ).WriteErrorLog ( ex, RedisService.Log.LogType.ADMIN_OPERATION );
                 // On failure both parts of the tuple are empty, never null, so callers can use
                 // them without null checks.
                 return new Tuple<DataTable, List<string>>( new DataTable () , new List<string>() );

@@ -47,7 +47,7 @@ namespace FormSystem.BLL
             }
             catch (Exception ex)
             {
-                FilesOperation.Log.GetIns().WriteErrorLog(ex, FilesOperation.Log.LogType.ADMIN_OPERATION);
+                RedisService.Log.GetIns().WriteErrorLog(ex, RedisService.Log.LogType.ADMIN_OPERATION);
                 // Returns null, not an empty table, so callers must check for null before use.
                 return null;
             }

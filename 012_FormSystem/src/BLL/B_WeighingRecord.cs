@@ -21,7 +21,7 @@ namespace FormSystem.BLL
             }
             catch (Exception ex)
             {
-                FilesOperation.Log.GetIns().WriteErrorLog(ex, FilesOperation.Log.LogType.ADMIN_OPERATION);
+                RedisService.Log.GetIns().WriteErrorLog(ex, RedisService.Log.LogType.ADMIN_OPERATION);
                 return new DataTable();
             }
         }

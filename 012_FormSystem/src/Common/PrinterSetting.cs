@@ -1,8 +1,9 @@
 using System.Xml;
 using System.Collections.Generic;
-using FilesOperation;
+using RedisService;
 using System.Linq;
 using System;
+using Printer;
 
 namespace FormSystem.Common
 {
@@ -191,5 +192,52 @@ namespace FormSystem.Common
         public string Content { get; set; }
         public string Text { get; set; }
         public string Key { get; set; }
+    }
+
+    /// <summary>A 1D barcode on a label; values stay the strings of the layout file.</summary>
+    public class PrintCode
+    {
+        public string X { get; set; }
+        public string Y { get; set; }
+        public string CodeType { get; set; }
+        public string Height { get; set; }
+        public string Readable { get; set; }
+        public string Rotation { get; set; }
+        public string Narrow { get; set; }
+        public string Wide { get; set; }
+        public string Text { get; set; }
+        public string Code { get; set; }
+    }
+
+    /// <summary>One part of a 1D barcode's content, in Order, Length long.</summary>
+    public class PrintCodeType
+    {
+        public bool BarcodeFlag { get; set; }
+        public bool ValidFlag { get; set; }
+        public string Format { get; set; }
+        public string Text { get; set; }
+        public string Type { get; set; }
+        public int Length { get; set; }
+        public int Order { get; set; }
+    }
+
+    /// <summary>A QR code on a label.</summary>
+    public class Print2DCode
+    {
+        public string X { get; set; }
+        public string Y { get; set; }
+        public string Height { get; set; }
+        public string Code { get; set; }
+    }
+
+    /// <summary>One part of a QR code's content, in Order, Length long.</summary>
+    public class Print2DCodeType
+    {
+        public int Order { get; set; }
+        public int Length { get; set; }
+        public bool ValidFlag { get; set; }
+        public string Format { get; set; }
+        public string Type { get; set; }
+        public string Text { get; set; }
     }
 }

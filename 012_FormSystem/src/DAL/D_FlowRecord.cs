@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
 using System.Text;
-using FilesOperation;
+using RedisService;
 using FormSystem.dbHelper;
 using System;
 

@@ -91,7 +91,7 @@ namespace FormSystem.DAL
             catch (Exception ex)
             {
                 // Any failure is logged, and an empty result is returned in place of an exception.
-                FilesOperation.Log.GetIns().WriteErrorLog(ex, FilesOperation.Log.LogType.Server);
+                RedisService.Log.GetIns().WriteErrorLog(ex, RedisService.Log.LogType.Server);
                 return new Tuple<DataTable, List<string>>(new DataTable(), new List<string>());
             }
         }

@@ -1,4 +1,4 @@
-using FilesOperation;
+using RedisService;
 using FormSystem.dbHelper;
 using System;
 using System.Collections.Generic;
@@ -21,7 +21,7 @@ namespace FormSystem.DAL
         {
             try
             {
-                List<string> CallingDetails = new List<string>();
+                System.Collections.ArrayList CallingDetails = new System.Collections.ArrayList();
                 CallingDetails.Clear();
                 CallingDetails.Add("数据上传队列(p_ExecuteUploadTasks)执行开始……");
                 Log.GetIns().WriteReadmeLog(CallingDetails, Log.LogType.PLC数据交互);
