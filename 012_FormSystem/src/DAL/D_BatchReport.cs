@@ -387,8 +387,17 @@ namespace FormSystem.DAL
             }
         }
 
+        /// <summary>
+        /// The order's start and finish times and its recipe's creation time, as text in the
+        /// database format; empty where there is none.
+        /// </summary>
         public void GetRdlcParameters(string WorkOrderNo, string FormulaCode, ref string WOBeginTime, ref string WOFinishTime, ref string FormulaCreateTime)
         {
+            DataTable dt = db.ExecuteDataTable("select t1.StartTime,t1.FinishTime,t2.CreateTime from t_MFG_WorkOrder t1 left join t_MFG_Formula t2 on t2.[GUID]=t1.FormulaGUID and t2.FormulaCode=@p1 where t1.WorkOrderNo=@p0", WorkOrderNo, FormulaCode);
+            Func<int, string> text = i => dt.Rows.Count == 0 || dt.Rows[0][i] == DBNull.Value ? "" : Convert.ToDateTime(dt.Rows[0][i]).ToString(DateFormatConst.DBDateTimeFormat);
+            WOBeginTime = text(0);
+            WOFinishTime = text(1);
+            FormulaCreateTime = text(2);
         }
 
 

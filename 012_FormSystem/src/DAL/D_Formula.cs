@@ -835,8 +835,8 @@ namespace FormSystem.DAL
                 {
                     sb.AppendLine(string.Format(" and Corp='{0}' and MachineID={1}", EscapeSql(Veltevex.BU_Code), Veltevex.MachineID));
                 }
-                // True means recipes still use the group, and false means no recipe refers to it.
-                return int.Parse(new DB().ExecuteScalar(sb.ToString()).ToString()) > 0;
+                // True when no recipe refers to the group, so it can be deleted.
+                return int.Parse(new DB().ExecuteScalar(sb.ToString()).ToString()) <= 0;
             }
             catch
             {
