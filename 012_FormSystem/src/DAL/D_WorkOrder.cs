@@ -10,13 +10,13 @@ namespace FormSystem.DAL
 {
     /// <summary>
     /// Work orders (t_MFG_WorkOrder) and the recipe lines copied into each (t_MFG_WorkOrderFormula).
-    /// OrderState: 1 waiting, 2 in production, 3 finished. Weights are stored in tonnes and shown
+    /// State: 1 waiting, 2 in production, 3 finished; Sort is the place in the queue. Weights are stored in tonnes and shown
     /// in kilograms (×1000), as in the reports.
     /// </summary>
     public class D_WorkOrder
     {
         const string OrderColumns = "t1.id,t1.WorkOrderNo,t1.CusWorkOrderNo,t1.ProductNo,t2.FormulaCode,t2.FormulaName,t1.FormDate," +
-            "t1.OrderBatchNum TargetBatchNum,t1.FinishBatchNum,t1.OrderWeight*1000 OrderWeight,t1.OrderState,t1.SortID,t1.StartTime,t1.FinishTime,t1.RejectsWeight*1000 RejectsWeight";
+            "t1.OrderBatchNum,t1.TargetBatchNum,t1.FinishBatchNum,t1.OrderWeight*1000 OrderWeight,t1.State,t1.Sort,t1.StartTime,t1.FinishTime,t1.RejectsWeight*1000 RejectsWeight";
         const string OrderFrom = " from t_MFG_WorkOrder t1 left join t_MFG_Formula t2 on t2.[GUID]=t1.FormulaGUID ";
 
         /// <summary>The materials and weights (kg) of one recipe.</summary>
@@ -30,8 +30,8 @@ namespace FormSystem.DAL
         public void AddWorkOrder(WorkOrderModel wom)
         {
             var db = new DB();
-            db.ExecuteNonQuery("insert into t_MFG_WorkOrder(WorkOrderNo,ProductNo,FormulaGUID,FormDate,OrderBatchNum,OrderWeight,FinishBatchNum,OrderState,SortID)" +
-                " select @p0,FormulaCode,[GUID],getdate(),@p2,MaterialTotalWeight*@p2,0,1,(select isnull(max(SortID),0)+1 from t_MFG_WorkOrder) from t_MFG_Formula where [GUID]=@p1",
+            db.ExecuteNonQuery("insert into t_MFG_WorkOrder(WorkOrderNo,ProductNo,FormulaGUID,FormDate,OrderBatchNum,TargetBatchNum,OrderWeight,FinishBatchNum,State,Sort)" +
+                " select @p0,FormulaCode,[GUID],getdate(),@p2,@p2,MaterialTotalWeight*@p2,0,1,(select isnull(max(Sort),0)+1 from t_MFG_WorkOrder) from t_MFG_Formula where [GUID]=@p1",
                 wom.WorkOrderNo, wom.FormulaGUID, wom.TargetBatchNum ?? 0);
             db.ExecuteNonQuery("insert into t_MFG_WorkOrderFormula(WorkOrderNo,ChannelNo,MaterialNo,MaterialWeight,Speed2,Speed3,Inching,DropDiff,Tolerance)" +
                 " select @p0,t3.BucketNo,t1.MaterialNo,t1.MaterialWeight,t4.Speed2,t4.Speed3,t4.Inching,t4.DropDiff,t4.Tolerance from t_MFG_FormulaEntry t1" +
@@ -50,15 +50,15 @@ namespace FormSystem.DAL
 
         /// <summary>
         /// Orders of a product made in the date range whose state is in ltState; isDefault lists
-        /// every unfinished order instead. In SortID order.
+        /// every unfinished order instead. In queue order.
         /// </summary>
         public DataTable GetWorkOrder(string ProductNo, DateTime? DateF, DateTime? dateT, List<string> ltState, bool isDefault)
         {
             if (isDefault)
-                return new DB().ExecuteDataTable("select " + OrderColumns + OrderFrom + " where t1.OrderState<3 order by t1.SortID");
+                return new DB().ExecuteDataTable("select " + OrderColumns + OrderFrom + " where t1.State<3 order by t1.Sort");
             var states = (ltState ?? new List<string>()).Select(s => Convert.ToInt32(s)).ToList();
             string sql = "select " + OrderColumns + OrderFrom + " where t1.ProductNo like @p0 and (@p1 is null or t1.FormDate>=@p1) and (@p2 is null or t1.FormDate<=@p2)" +
-                (states.Count > 0 ? " and t1.OrderState in (" + string.Join(",", states) + ")" : "") + " order by t1.SortID";
+                (states.Count > 0 ? " and t1.State in (" + string.Join(",", states) + ")" : "") + " order by t1.Sort";
             return new DB().ExecuteDataTable(sql, "%" + ProductNo + "%", DateF, dateT);
         }
 
@@ -73,9 +73,9 @@ namespace FormSystem.DAL
         {
             string no = obj?.ToString();
             var ds = new DataSet();
-            ds.Tables.Add(new DB().ExecuteDataTable("select " + OrderColumns + OrderFrom + " where t1.OrderState<3 and (@p0 is null or t1.WorkOrderNo=@p0) order by t1.SortID", no).Copy());
+            ds.Tables.Add(new DB().ExecuteDataTable("select " + OrderColumns + OrderFrom + " where t1.State<3 and (@p0 is null or t1.WorkOrderNo=@p0) order by t1.Sort", no).Copy());
             ds.Tables.Add(new DB().ExecuteDataTable("select t1.* from t_MFG_WorkOrderFormula t1 join t_MFG_WorkOrder t2 on t2.WorkOrderNo=t1.WorkOrderNo" +
-                " where t2.OrderState<3 and (@p0 is null or t1.WorkOrderNo=@p0) order by t1.WorkOrderNo,t1.ChannelNo", no).Copy());
+                " where t2.State<3 and (@p0 is null or t1.WorkOrderNo=@p0) order by t1.WorkOrderNo,t1.ChannelNo", no).Copy());
             return ds;
         }
 
@@ -98,7 +98,7 @@ namespace FormSystem.DAL
         /// <summary>Only a waiting order with no finished batch can be deleted.</summary>
         public bool CanBeDeleteWorkOrder(string ID)
         {
-            return Convert.ToInt32(new DB().ExecuteScalar("select count(id) from t_MFG_WorkOrder where id=@p0 and OrderState=1 and isnull(FinishBatchNum,0)=0", Convert.ToInt32(ID))) > 0;
+            return Convert.ToInt32(new DB().ExecuteScalar("select count(id) from t_MFG_WorkOrder where id=@p0 and State=1 and isnull(FinishBatchNum,0)=0", Convert.ToInt32(ID))) > 0;
         }
 
         public void DeleteWorkOrder(string ID)
@@ -111,7 +111,7 @@ namespace FormSystem.DAL
         /// <summary>The order's state (1 waiting, 2 in production, 3 finished), 0 when it is gone.</summary>
         public int CanBeModifyTargetBatchNum(WorkOrderModel wom)
         {
-            return Convert.ToInt32(new DB().ExecuteScalar("select isnull(max(OrderState),0) from t_MFG_WorkOrder where id=@p0", wom.id));
+            return Convert.ToInt32(new DB().ExecuteScalar("select isnull(max(State),0) from t_MFG_WorkOrder where id=@p0", wom.id));
         }
 
         /// <summary>The new target must stay above the finished batches.</summary>
@@ -120,10 +120,10 @@ namespace FormSystem.DAL
             return Convert.ToInt32(new DB().ExecuteScalar("select count(id) from t_MFG_WorkOrder where id=@p0 and isnull(FinishBatchNum,0)<@p1", wom.id, wom.TargetBatchNum ?? 0)) > 0;
         }
 
-        /// <summary>Sets the target batches, and the order weight to match.</summary>
+        /// <summary>Sets the batches to make.</summary>
         public void UpdateWorkOrder(WorkOrderModel wom)
         {
-            new DB().ExecuteNonQuery("update t_MFG_WorkOrder set OrderWeight=OrderWeight/OrderBatchNum*@p1,OrderBatchNum=@p1 where id=@p0", wom.id, wom.TargetBatchNum ?? 0);
+            new DB().ExecuteNonQuery("update t_MFG_WorkOrder set TargetBatchNum=@p1 where id=@p0", wom.id, wom.TargetBatchNum ?? 0);
         }
 
         public void UpdateFinishBatchNum(WorkOrderModel wom)
@@ -135,27 +135,27 @@ namespace FormSystem.DAL
         public void UpdateWorkOrderSort(int id1, int id2, int SortID1, int SortID2)
         {
             var db = new DB();
-            db.ExecuteNonQuery("update t_MFG_WorkOrder set SortID=@p1 where id=@p0", id1, SortID1);
-            db.ExecuteNonQuery("update t_MFG_WorkOrder set SortID=@p1 where id=@p0", id2, SortID2);
+            db.ExecuteNonQuery("update t_MFG_WorkOrder set Sort=@p1 where id=@p0", id1, SortID1);
+            db.ExecuteNonQuery("update t_MFG_WorkOrder set Sort=@p1 where id=@p0", id2, SortID2);
         }
 
         /// <summary>Sets the state; the first start and the finish are timed.</summary>
         public void UpdateWorkOrderState(string strWorkOrderNo, int OrderState)
         {
-            new DB().ExecuteNonQuery("update t_MFG_WorkOrder set OrderState=@p1,StartTime=case when @p1=2 and StartTime is null then getdate() else StartTime end," +
+            new DB().ExecuteNonQuery("update t_MFG_WorkOrder set State=@p1,StartTime=case when @p1=2 and StartTime is null then getdate() else StartTime end," +
                 "FinishTime=case when @p1=3 then getdate() else FinishTime end where WorkOrderNo=@p0", strWorkOrderNo, OrderState);
         }
 
         /// <summary>An order that exists and is not finished can be ended.</summary>
         public bool CanBeEndWorkOrder(string strWorkOrderNo)
         {
-            return Convert.ToInt32(new DB().ExecuteScalar("select count(id) from t_MFG_WorkOrder where WorkOrderNo=@p0 and OrderState<3", strWorkOrderNo)) > 0;
+            return Convert.ToInt32(new DB().ExecuteScalar("select count(id) from t_MFG_WorkOrder where WorkOrderNo=@p0 and State<3", strWorkOrderNo)) > 0;
         }
 
         /// <summary>On a single station only the order in production can be ended.</summary>
         public bool CanBeEndSWSWorkOrder(string strWorkOrderNo)
         {
-            return Convert.ToInt32(new DB().ExecuteScalar("select count(id) from t_MFG_WorkOrder where WorkOrderNo=@p0 and OrderState=2", strWorkOrderNo)) > 0;
+            return Convert.ToInt32(new DB().ExecuteScalar("select count(id) from t_MFG_WorkOrder where WorkOrderNo=@p0 and State=2", strWorkOrderNo)) > 0;
         }
 
         public void EndWorkOrder(string strWorkOrderNo)
@@ -179,7 +179,7 @@ namespace FormSystem.DAL
         /// <summary>Orders finished in the range.</summary>
         public DataTable GetFinishedWorkOrder(DateTime DtFrom, DateTime DtTo)
         {
-            return new DB().ExecuteDataTable("select " + OrderColumns + OrderFrom + " where t1.OrderState=3 and t1.FinishTime>=@p0 and t1.FinishTime<=@p1 order by t1.FinishTime", DtFrom, DtTo);
+            return new DB().ExecuteDataTable("select " + OrderColumns + OrderFrom + " where t1.State=3 and t1.FinishTime>=@p0 and t1.FinishTime<=@p1 order by t1.FinishTime", DtFrom, DtTo);
         }
 
         /// <summary>Writes the rejects weights edited in the grid (id, WorkOrderNo, RejectsWeight).</summary>
@@ -191,7 +191,7 @@ namespace FormSystem.DAL
         /// <summary>The order and its recipe lines in one table, for the export file.</summary>
         public DataTable GetWorkOrderForExport(string WorkOrderNo)
         {
-            return new DB().ExecuteDataTable("select t1.WorkOrderNo,t1.ProductNo,t2.FormulaCode,t2.FormulaName,t1.OrderBatchNum,t1.FinishBatchNum,t1.StartTime,t1.FinishTime," +
+            return new DB().ExecuteDataTable("select t1.WorkOrderNo,t1.ProductNo,t2.FormulaCode,t2.FormulaName,t1.TargetBatchNum,t1.FinishBatchNum,t1.StartTime,t1.FinishTime," +
                 "t3.ChannelNo,t3.MaterialNo,t3.MaterialWeight*1000 MaterialWeight" + OrderFrom + " left join t_MFG_WorkOrderFormula t3 on t3.WorkOrderNo=t1.WorkOrderNo" +
                 " where t1.WorkOrderNo=@p0 order by t3.ChannelNo", WorkOrderNo);
         }
@@ -244,23 +244,23 @@ namespace FormSystem.DAL
         /// <summary>The order's figures written to the Modbus registers.</summary>
         public DataTable GetWorkOrderInfoForModbus(string WorkOrderNo)
         {
-            return new DB().ExecuteDataTable("select t1.WorkOrderNo,t2.FormulaCode,t1.OrderBatchNum TargetBatchNum,t1.FinishBatchNum,t2.MaterialTotalWeight*1000 MaterialTotalWeight,t1.OrderState" +
+            return new DB().ExecuteDataTable("select t1.WorkOrderNo,t2.FormulaCode,t1.TargetBatchNum,t1.FinishBatchNum,t2.MaterialTotalWeight*1000 MaterialTotalWeight,t1.State" +
                 OrderFrom + " where t1.WorkOrderNo=@p0", WorkOrderNo);
         }
 
         /// <summary>The unfinished orders of a station's recipes, in queue order, to jump to.</summary>
         public DataTable GetSWSJumpWorkOrder(int MachineCode)
         {
-            return new DB().ExecuteDataTable("select " + OrderColumns + OrderFrom + " where t1.OrderState<3 and t2.MachineCode=@p0 order by t1.SortID", MachineCode);
+            return new DB().ExecuteDataTable("select " + OrderColumns + OrderFrom + " where t1.State<3 and t2.MachineCode=@p0 order by t1.Sort", MachineCode);
         }
 
         /// <summary>Puts WorkOrderNo in place nSortID, and the order nID in WorkOrderNo's old place.</summary>
         public void SWSJumpWorkOrder(string WorkOrderNo, int nID, int nSortID)
         {
             var db = new DB();
-            object old = db.ExecuteScalar("select SortID from t_MFG_WorkOrder where WorkOrderNo=@p0", WorkOrderNo);
-            db.ExecuteNonQuery("update t_MFG_WorkOrder set SortID=@p1 where id=@p0", nID, old);
-            db.ExecuteNonQuery("update t_MFG_WorkOrder set SortID=@p1 where WorkOrderNo=@p0", WorkOrderNo, nSortID);
+            object old = db.ExecuteScalar("select Sort from t_MFG_WorkOrder where WorkOrderNo=@p0", WorkOrderNo);
+            db.ExecuteNonQuery("update t_MFG_WorkOrder set Sort=@p1 where id=@p0", nID, old);
+            db.ExecuteNonQuery("update t_MFG_WorkOrder set Sort=@p1 where WorkOrderNo=@p0", WorkOrderNo, nSortID);
         }
 
         public DataTable GetWordsXml(string WordClassCode, int TypeCode, string str)
