@@ -62,7 +62,6 @@ namespace FormSystem.Common
         public static bool IsAppStarted, IsFingerRegister;
         public static DataTable dtMenu, dtMenuAuth, dtAuthority, dtMultiLanguageWordBank;
         public static string xmlFilePathMenuAuth, xmlFilePathAuthority;
-        public static System.Windows.Controls.Menu mRootWPF;
         public static RedisService.Redis.RedisServer rdServer;
         public static RedisService.Redis.RedisDatabaseEx rhdb14, rhdb15;
         public static Dictionary<string, Hashtable> languageDic = new Dictionary<string, Hashtable>();
