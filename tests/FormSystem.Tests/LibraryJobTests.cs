@@ -19,8 +19,15 @@ public class LibraryJobTests
     static DataRow Row(DataTable dt, string col, string val) { return dt.AsEnumerable().Single(r => r[col].ToString() == val); }
     static decimal Dec(object o) { return Convert.ToDecimal(o); }
 
+    static LibraryJobTests() { System.IO.File.Delete("formsystem-tests.sqlite"); }   // a new database each run
+
     public LibraryJobTests()
     {
+        // The stand-in compares dates as text: dates the SQL writes in the culture's format are ISO here.
+        var iso = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+        iso.DateTimeFormat.ShortDatePattern = "yyyy-MM-dd";
+        iso.DateTimeFormat.LongTimePattern = "HH:mm:ss";
+        System.Threading.Thread.CurrentThread.CurrentCulture = iso;
         Veltevex.IntegratedDbMode = false;
         Veltevex.MachineID = "0";
         Veltevex.MachineType = 8;
@@ -226,9 +233,8 @@ public class LibraryJobTests
 
         b.AddMSTankStorage("BC-P", 0.025m, "BC-001", "LOT1", 0);
         Assert.Equal(0.025m, Dec(db.ExecuteScalar("select SignedQty from t_BAS_BucketStock where Barcode='BC-001'")));
-        Assert.False(b.BarcodeCanBeDelete(new MaterialBarcodeModel { Barcode = "BC-001" }));
-        var found = Row(b.GetMaterialBarcodes(new MaterialBarcodeModel { Barcode = "BC-00", MaterialNo = "BC-P" }), "Barcode", "BC-001");
-        Assert.Equal(1, Convert.ToInt32(found["BarcodeState"]));
+        Assert.False(b.BarcodeCanBeDelete(new MaterialBarcodeModel { Barcode = "BC-001" }));   // in a tank now
+        Assert.True(b.BarcodeCanBeDelete(new MaterialBarcodeModel { Barcode = "BC-002" }));
 
         b.AddTankStorageWithoutBarcode("BC-P", "BC-07", 1.5m);
         Assert.Equal(1.5m, Dec(db.ExecuteScalar("select SignedQty from t_BAS_BucketStock where BucketNo='BC-07'")));

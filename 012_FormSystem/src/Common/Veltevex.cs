@@ -52,8 +52,8 @@ namespace FormSystem.Common
         /// <summary>Hopper count of this machine: the bins numbered 1..MachineType.</summary>
         public static int MachineNum() { return MachineType; }
 
-        /// <summary>Folder of this library; the XML data files lie in its XML subfolder.</summary>
-        public static string AssemblyDirectory = Path.GetDirectoryName(typeof(Veltevex).Assembly.Location);
+        /// <summary>Folder this library was loaded from (not a shadow copy); the XML data files lie in its XML subfolder.</summary>
+        public static string AssemblyDirectory = Path.GetDirectoryName(new Uri(typeof(Veltevex).Assembly.CodeBase).LocalPath);
         /// <summary>The folder above AssemblyDirectory, where the host program lies.</summary>
         public static string AssemblyDirectoryPre = Path.GetDirectoryName(AssemblyDirectory);
 

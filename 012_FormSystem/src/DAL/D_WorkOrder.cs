@@ -71,12 +71,9 @@ namespace FormSystem.DAL
         /// <summary>As GetWorkOrder(), limited to the order whose number is obj when obj is given.</summary>
         public DataSet GetWorkOrder(object obj)
         {
-            string no = obj?.ToString();
-            var ds = new DataSet();
-            ds.Tables.Add(new DB().ExecuteDataTable("select " + OrderColumns + OrderFrom + " where t1.State<3 and (@p0 is null or t1.WorkOrderNo=@p0) order by t1.Sort", no).Copy());
-            ds.Tables.Add(new DB().ExecuteDataTable("select t1.* from t_MFG_WorkOrderFormula t1 join t_MFG_WorkOrder t2 on t2.WorkOrderNo=t1.WorkOrderNo" +
-                " where t2.State<3 and (@p0 is null or t1.WorkOrderNo=@p0) order by t1.WorkOrderNo,t1.ChannelNo", no).Copy());
-            return ds;
+            return new DB().Query("select " + OrderColumns + OrderFrom + " where t1.State<3 and (@p0 is null or t1.WorkOrderNo=@p0) order by t1.Sort;" +
+                " select t1.* from t_MFG_WorkOrderFormula t1 join t_MFG_WorkOrder t2 on t2.WorkOrderNo=t1.WorkOrderNo" +
+                " where t2.State<3 and (@p0 is null or t1.WorkOrderNo=@p0) order by t1.WorkOrderNo,t1.ChannelNo", obj?.ToString());
         }
 
         /// <summary>The order's header and its recipe lines with their channel parameters.</summary>
@@ -88,11 +85,9 @@ namespace FormSystem.DAL
         /// <summary>As the one-argument form; obj, when given, limits the lines to that channel.</summary>
         public DataSet GetWorkOrderUpdateParameter(string strWorkOrderNo, object obj)
         {
-            var ds = new DataSet();
-            ds.Tables.Add(new DB().ExecuteDataTable("select " + OrderColumns + OrderFrom + " where t1.WorkOrderNo=@p0", strWorkOrderNo).Copy());
-            ds.Tables.Add(new DB().ExecuteDataTable("select ChannelNo,MaterialNo,MaterialWeight,Speed2,Speed3,Inching,DropDiff,Tolerance from t_MFG_WorkOrderFormula" +
-                " where WorkOrderNo=@p0 and (@p1 is null or ChannelNo=@p1) order by ChannelNo", strWorkOrderNo, obj?.ToString()).Copy());
-            return ds;
+            return new DB().Query("select " + OrderColumns + OrderFrom + " where t1.WorkOrderNo=@p0;" +
+                " select ChannelNo,MaterialNo,MaterialWeight,Speed2,Speed3,Inching,DropDiff,Tolerance from t_MFG_WorkOrderFormula" +
+                " where WorkOrderNo=@p0 and (@p1 is null or ChannelNo=@p1) order by ChannelNo", strWorkOrderNo, obj?.ToString());
         }
 
         /// <summary>Only a waiting order with no finished batch can be deleted.</summary>

@@ -161,9 +161,6 @@ namespace FormSystem.dbHelper
                 adapter.SelectCommand = Command(conn, selectSql, null);
                 var builder = factory.CreateCommandBuilder();
                 builder.DataAdapter = adapter;
-                adapter.InsertCommand = builder.GetInsertCommand();
-                adapter.UpdateCommand = builder.GetUpdateCommand();
-                adapter.DeleteCommand = builder.GetDeleteCommand();
                 return adapter.Update(dt);
             }
         }
