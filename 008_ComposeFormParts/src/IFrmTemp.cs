@@ -136,8 +136,9 @@ namespace ComponentParts
 
             strtmp = ctl.Name;
             strWordCode = GetWordTextByFormControlName(this.Name, strtmp);
-            // An empty lookup result keeps the current text, so unmapped controls are left alone.
-            ctl.Text = string.IsNullOrEmpty(strWordCode) ? ctl.Text : strWordCode;
+            // An empty lookup result keeps the current text, so unmapped controls are left alone;
+            // literal \r\n in the stored text becomes a line break here too, as in the loop below.
+            ctl.Text = string.IsNullOrEmpty(strWordCode) ? ctl.Text : strWordCode.Replace("\\r\\n", "\r\n");
 
             foreach (object obj in ctl.Controls)
             {
@@ -191,7 +192,7 @@ namespace ComponentParts
                 }
 
                 // Every child is visited again, including the ones handled above, so a Label's own
-                // text is looked up twice.
+                // text is looked up twice (with the same result).
                 this.ChgLang(obj as System.Windows.Forms.Control);
             }
         }
