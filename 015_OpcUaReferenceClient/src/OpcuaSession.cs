@@ -6,7 +6,7 @@ using Opc.Ua;
 using Opc.Ua.Client;
 using Opc.Ua.Reference.Client.Device;
 using Opc.Ua.Reference.Client.Event;
-using Opc.Ua.Reference.Client.Log;
+using Log = RedisService;
 using Opc.Ua.Configuration;
 using System.Collections;
 using System.IO;

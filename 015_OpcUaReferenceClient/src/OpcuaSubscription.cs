@@ -5,7 +5,7 @@ using Opc.Ua;
 using Opc.Ua.Client;
 using Opc.Ua.Reference.Client;
 using Opc.Ua.Reference.Client.Device;
-using Opc.Ua.Reference.Client.Log;
+using Log = RedisService;
 using Opc.Ua.Reference.Client.Event;
 
 namespace Opc.Ua.Reference.Client

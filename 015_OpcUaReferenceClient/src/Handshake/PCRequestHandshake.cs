@@ -1,5 +1,6 @@
 using Opc.Ua.Reference.Client.Device;
-using Opc.Ua.Reference.Client.Log;
+using Dountdown = DeviceServiceEx.Dountdown;
+using Log = RedisService;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -299,7 +300,7 @@ namespace Opc.Ua.Reference.Client.Handshake
                     else if (handshakeValue.Start && !handshakeValue.Request && !handshakeValue.Receive && !handshakeValue.Complete && !Value)
                     {
                         StartOFF();
-                        handshakeControlValue.Start = true;
+                        handshakeControlValue.Start = false;
                         // This is raised once the Start OFF write has been issued, and its
                         // completion is not awaited.
                         DeviceActionComplete?.Invoke(0, requestHandle);
