@@ -19,8 +19,8 @@ namespace Opc.Ua.Client
 
     public delegate void KeepAliveEventHandler(Session session, KeepAliveEventArgs e);
 
-    /// <summary>A session with the in-memory server at the endpoint's URL; every KeepAliveInterval ms it
-    /// checks that the server still runs and raises KeepAlive with Good or BadServerNotConnected.</summary>
+    /// <summary>A session with the in-memory server at the endpoint's URL; every 5 s it checks that the server
+    /// still runs and raises KeepAlive with Good or BadServerNotConnected.</summary>
     public class Session
     {
         private InMemoryServer server;
@@ -30,7 +30,7 @@ namespace Opc.Ua.Client
         private bool closed;
 
         public event KeepAliveEventHandler KeepAlive;
-        public int KeepAliveInterval { get; set; } = 5000;
+        private const int KeepAliveInterval = 5000;
         public NodeCache NodeCache { get; }
         public IEnumerable<Subscription> Subscriptions { get { lock (subscriptions) return subscriptions.ToList(); } }
 
@@ -192,11 +192,7 @@ namespace Opc.Ua.Client
         public ServiceResult Error { get; internal set; }
     }
 
-    public class MonitoredItemNotificationEventArgs : EventArgs
-    {
-        public object NotificationValue { get; }
-        public MonitoredItemNotificationEventArgs(object notificationValue) { NotificationValue = notificationValue; }
-    }
+    public class MonitoredItemNotificationEventArgs : EventArgs { }
 
     public delegate void MonitoredItemNotificationEventHandler(MonitoredItem monitoredItem, MonitoredItemNotificationEventArgs e);
 
@@ -222,7 +218,7 @@ namespace Opc.Ua.Client
             DataValue last = (LastValue as MonitoredItemNotification)?.Value;
             if (last != null && Equals(last.Value, value.Value) && last.StatusCode == value.StatusCode) return;
             LastValue = new MonitoredItemNotification { Value = value };
-            Notification?.Invoke(this, new MonitoredItemNotificationEventArgs(LastValue));
+            Notification?.Invoke(this, new MonitoredItemNotificationEventArgs());
         }
     }
 

@@ -25,7 +25,7 @@ namespace Opc.Ua
         }
 
         private readonly Dictionary<NodeId, Node> nodes = new Dictionary<NodeId, Node>();
-        public string Url { get; }
+        internal string Url { get; }
 
         /// <summary>Starts a server at url (e.g. "opc.tcp://127.0.0.1:4840/Line") with an empty Objects folder.</summary>
         public InMemoryServer(string url)
@@ -69,6 +69,8 @@ namespace Opc.Ua
 
         internal INode Find(NodeId id) { lock (nodes) return nodes.TryGetValue(id, out Node n) ? n : null; }
 
+        /// <summary>Every reference here is a forward hierarchical one (parent to child), so a forward browse
+        /// returns the node's children whatever reference type and masks it names.</summary>
         internal BrowseResult Browse(BrowseDescription description)
         {
             lock (nodes)

@@ -1,8 +1,10 @@
 // 015 OPC UA client, driven as its caller would, against the stand-in in-memory server (stubs/Opc.Ua).
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Opc.Ua;
 using Opc.Ua.Reference.Client;
 using Opc.Ua.Reference.Client.Device;
@@ -47,11 +49,44 @@ public class OpcUaTests : IDisposable
         new Item { NodeId = nodeId, ClientHandle = handle, ServerHandle = serverHandle, DisplayName = nodeId, SamplingInterval = 100 };
 
     [Fact]
-    public void ConnectGivesTrue_UnknownOrMalformedUrlGivesFalse()
+    public void ReadmeExample_ConnectSubscribeWrite()
     {
-        Assert.True(Connect(url));
-        Assert.NotNull(session.Session);
-        session.Dispose();
+        // README "OPC UA client (015)", from here
+        var server = new InMemoryServer("opc.tcp://127.0.0.1:4840/Example"); // the stand-in's server: skip for a real one
+        server.Add(server.Add(ObjectIds.ObjectsFolder, "Line"), "Weight", 0f);
+
+        var session = new OpcuaSession(new OpcuaConfig { config = new ApplicationConfiguration { ApplicationName = "WeighingLine" } },
+            new Server { url = "opc.tcp://127.0.0.1:4840/Example" }, "Line");
+        var connected = new TaskCompletionSource<bool>();
+        session.ConnectComplete += ok => connected.TrySetResult(ok); // false: nothing answers at the URL
+        session.Create();
+        connected.Task.Wait(10000);
+
+        var items = new List<Item> { new Item { NodeId = "ns=2;s=Line.Weight", ClientHandle = 1, DisplayName = "Weight" } };
+        var changes = new BlockingCollection<object>();
+        var subscription = new OpcuaSubscription(session, items, "Line", (values, name) => changes.Add(values[0].Value));
+
+        IOpcuaGroup group = session.CreateGroup(items, "Line");
+        var written = new TaskCompletionSource<bool>();
+        group.AsyncWriteComplete += (values, handle) => written.TrySetResult(values[0].ResultID);
+        items[0].Value = 12.5f;
+        group.AsyncWrite(items.ToArray(), 1);
+        // to here
+
+        try
+        {
+            Assert.True(connected.Task.Result);
+            Assert.True(written.Task.Wait(10000) && written.Task.Result);
+            object value = null;
+            while (!Equals(value, 12.5f) && changes.TryTake(out value, 10000)) { }
+            Assert.Equal(12.5f, value);
+        }
+        finally { session.Dispose(); server.Dispose(); }
+    }
+
+    [Fact]
+    public void UnknownOrMalformedUrlGivesConnectCompleteFalse()
+    {
         Assert.False(Connect("opc.tcp://127.0.0.1:1/NoServer"));
         Assert.Null(session.Session);
         Assert.False(Connect("not a url"));
@@ -77,7 +112,7 @@ public class OpcUaTests : IDisposable
     }
 
     [Fact]
-    public void SubscriptionRaisesDataChangeWhenAServerValueChanges_UnknownNodeIsSkipped()
+    public void SubscriptionSkipsAnUnknownNodeAndReportsTheOthersChanges()
     {
         NodeId weight = plc.Add(line, "Weight", 0f);
         Assert.True(Connect(url));
@@ -95,7 +130,7 @@ public class OpcUaTests : IDisposable
     }
 
     [Fact]
-    public void GroupWritesItemsAndRaisesAsyncWriteComplete_TypeMismatchIsReported()
+    public void GroupWriteReportsTypeMismatchPerItemAndAClosedSessionForAll()
     {
         NodeId start = plc.Add(line, "Start", false);
         NodeId speed = plc.Add(line, "Speed", (short)0);
