@@ -37,7 +37,7 @@ namespace Opc.Ua.Client
         private Session(string url)
         {
             this.url = url;
-            server = InMemoryServer.Find(url);
+            server = InMemoryServer.At(url);
             NodeCache = new NodeCache(this);
             keepAliveTimer = new Timer(_ => OnKeepAlive(), null, KeepAliveInterval, KeepAliveInterval);
         }
@@ -67,7 +67,7 @@ namespace Opc.Ua.Client
         }
 
         /// <summary>Attaches the session to the server now running at its URL (throws if there is none).</summary>
-        internal void Reconnect() => server = InMemoryServer.Find(url);
+        internal void Reconnect() => server = InMemoryServer.At(url);
 
         public void Browse(RequestHeader requestHeader, ViewDescription view, uint requestedMaxReferencesPerNode,
             BrowseDescriptionCollection nodesToBrowse, out BrowseResultCollection results, out DiagnosticInfoCollection diagnosticInfos)

@@ -39,7 +39,7 @@ namespace Opc.Ua
         private static string Key(string url) => url.TrimEnd('/');
 
         /// <summary>The running server at url; none there throws BadNotConnected, like a failed connect.</summary>
-        internal static InMemoryServer Find(string url) =>
+        internal static InMemoryServer At(string url) =>
             servers.TryGetValue(Key(url), out InMemoryServer s) ? s : throw new ServiceResultException(StatusCodes.BadNotConnected);
 
         internal bool Running => servers.TryGetValue(Url, out InMemoryServer s) && s == this;

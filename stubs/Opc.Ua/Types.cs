@@ -229,6 +229,6 @@ namespace Opc.Ua
         private readonly Uri uri;
         private DiscoveryClient(Uri uri) { this.uri = uri; }
         public static DiscoveryClient Create(Uri discoveryUrl) => new DiscoveryClient(discoveryUrl);
-        public EndpointDescriptionCollection GetEndpoints(IList<string> profileUris) => InMemoryServer.Find(uri.OriginalString).Endpoints();
+        public EndpointDescriptionCollection GetEndpoints(IList<string> profileUris) => InMemoryServer.At(uri.OriginalString).Endpoints();
     }
 }
