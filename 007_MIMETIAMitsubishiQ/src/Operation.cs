@@ -6,7 +6,7 @@ using System.Text;
 using System.Threading;
 using System.Text.RegularExpressions;
 
-using MIMETIA.Interface.Log;
+using RedisService;
 using MIMETIA.Interface;
 using MIMETIA.Interface.NeWork;
 
@@ -26,9 +26,10 @@ namespace MIMETIA.Mitsubishi_Q
         {
             this.DeviceItem = DeviceItem;
 
-            // The timer interval is 500 ms, and the note after it sets 200 as the lowest value.
-            // While the timer runs, OperationAddress sends nothing.
-            duOperation = new DuFunction("Operation", 500);//定义发送时间限制，最低200
+            // The timer interval is 200 ms, the lowest value the note after it allows: a request
+            // can take four passes, within the reference server's 2 s wait. While the timer runs,
+            // OperationAddress sends nothing.
+            duOperation = new DuFunction("Operation", 200);//定义发送时间限制，最低200
             duOperation.TimeElapsedComplete += new DuFunction.DountdownEventArgs(du_TimeElapsedComplete);
 
             //服务端
@@ -40,8 +41,9 @@ namespace MIMETIA.Mitsubishi_Q
             netTcpClientOperation.NetComplete += Operation_Complete;
             //socket 请求
             Thread HttpOperationThread = new Thread(OperationThread);
-            // This thread makes the first pass of OperationAddress. Any exception it raises is
-            // logged rather than ending the process.
+            // This thread makes the first pass of OperationAddress; each pass restarts the timer,
+            // whose expiry makes the next pass. Any exception it raises is logged rather than
+            // ending the process.
             HttpOperationThread.Start();
         }//Operation
 
@@ -72,7 +74,7 @@ namespace MIMETIA.Mitsubishi_Q
         /// <param name="duName"></param>
         void du_TimeElapsedComplete(string duName)
         {
-
+            OperationAddress();
         }
 
 
@@ -101,7 +103,8 @@ namespace MIMETIA.Mitsubishi_Q
                         //当前时间
                         DateTime t1 = DateTime.Now;//当前时间  
                         // Current time in milliseconds since 1970-01-01. It is compared with each
-                        // point's ReadTimeSpan and WriteTimeSpan, which must use the same base.
+                        // point's ReadTimeline (kept fresh by a subscription) and WriteTimeSpan,
+                        // which must use the same base.
                         DateTime t2 = new DateTime(1970, 1, 1, 0, 0, 0, 0);//1970年时间  
                         var CurrentTimes = (long)(t1 - t2).TotalMilliseconds;
 
@@ -121,7 +124,7 @@ namespace MIMETIA.Mitsubishi_Q
 
                                 //筛选后的集合
                                 var FilterAddress = DeviceItem.SubItems.Where(rItem =>
-                                rItem.Read || !(rItem.ReadTimeSpan < CurrentTimes - TimeOut)).Select(rItem => (Node)rItem).OrderBy
+                                rItem.Read || !(rItem.ReadTimeline < CurrentTimes - TimeOut)).Select(rItem => (Node)rItem).OrderBy
                                 (ob => ob.QSoftElement).ThenBy(ob => ob.QAddressNumber).ToList();
 
                                 //起始位
@@ -392,7 +395,7 @@ namespace MIMETIA.Mitsubishi_Q
                     {
                         if (item.QSoftElement == theitem.QSoftElement && item.QAddressNumber == theitem.QAddressNumber)
                         {
-                            item.Value = theitem.Value;
+                            item.Value = theitem.Value is byte[] raw ? ToValue(raw, item.DataType) : theitem.Value;
                             item.Read = false;
                             // Marks the point as served in this round, so the next pass moves on
                             // to the next unserved address.
@@ -408,6 +411,21 @@ namespace MIMETIA.Mitsubishi_Q
                 Log.GetIns().WriteErrorLog(ex, Log.LogType.高抛异常);
             }
         }//
+
+        /// <summary>
+        /// Turns the raw little-endian bytes of a word read into the point's DataType.
+        /// </summary>
+        private static object ToValue(byte[] raw, TypeCode dataType)
+        {
+            switch (dataType)
+            {
+                case TypeCode.Int16: return BitConverter.ToInt16(raw, 0);
+                case TypeCode.Int32: return BitConverter.ToInt32(raw, 0);
+                case TypeCode.UInt32: return BitConverter.ToUInt32(raw, 0);
+                case TypeCode.Single: return BitConverter.ToSingle(raw, 0);
+                default: return BitConverter.ToUInt16(raw, 0);
+            }
+        }
 
         /// <summary>
         /// 构建读请求返回bit报文
@@ -832,7 +850,6 @@ namespace MIMETIA.Mitsubishi_Q
 
                     var ID = (int)(item.QSoftElement);
                     byte QSoftElement = (byte)ID;
-                    byte Value = (byte)System.Convert.ToInt32(item.Value.ToString(), 16);
 
                     // Only Int16, UInt16, Int32 and UInt32 points are encoded. Any other DataType
                     // is skipped, but it still took one of the 130 slots.
@@ -843,9 +860,9 @@ namespace MIMETIA.Mitsubishi_Q
 
                             sou.AddRange(Address);
                             sou.Add(QSoftElement);
-                            // WriteValue is read as hex text and encoded little-endian. For
-                            // example, "1A2B" becomes 2B 1A.
-                            sou.AddRange(BitConverter.GetBytes(System.Convert.ToInt16(item.WriteValue.ToString(), 16)));
+                            // Value (the point's WriteValue) is encoded little-endian. For
+                            // example, 0x1A2B becomes 2B 1A.
+                            sou.AddRange(BitConverter.GetBytes(System.Convert.ToInt16(item.Value)));
                             Single.Add(sou);
                             break;
                         case TypeCode.UInt16:
@@ -853,21 +870,21 @@ namespace MIMETIA.Mitsubishi_Q
 
                             soue.AddRange(Address);
                             soue.Add(QSoftElement);
-                            soue.AddRange(BitConverter.GetBytes(System.Convert.ToUInt16(item.WriteValue.ToString(), 16)));
+                            soue.AddRange(BitConverter.GetBytes(System.Convert.ToUInt16(item.Value)));
                             Single.Add(soue);
                             break;
                         case TypeCode.Int32:
                             List<byte> sourc = new List<byte>();
                             sourc.AddRange(Address);
                             sourc.Add(QSoftElement);
-                            sourc.AddRange(BitConverter.GetBytes(System.Convert.ToInt32(item.WriteValue.ToString(), 16)));
+                            sourc.AddRange(BitConverter.GetBytes(System.Convert.ToInt32(item.Value)));
                             Even.Add(sourc);
                             break;
                         case TypeCode.UInt32:
                             List<byte> sec = new List<byte>();
                             sec.AddRange(Address);
                             sec.Add(QSoftElement);
-                            sec.AddRange(BitConverter.GetBytes(System.Convert.ToUInt32(item.WriteValue.ToString(), 16)));
+                            sec.AddRange(BitConverter.GetBytes(System.Convert.ToUInt32(item.Value)));
                             Even.Add(sec);
                             break;
                         default:
@@ -959,8 +976,8 @@ namespace MIMETIA.Mitsubishi_Q
                                 TagItem.QSoftElement = StartItem.QSoftElement;
                                 TagItem.QAddressNumber = StartItem.QAddressNumber + i;
                                 TagItem.Address = TagItem.QSoftElement.ToString() + TagItem.QAddressNumber.ToString().PadLeft(5, '0');
-                                // Value holds the hex character '0' or '1', not a number.
-                                TagItem.Value = source[i];
+                                // The hex character '1' is ON.
+                                TagItem.Value = source[i] == '1';
 
                                 Nodes.Add(TagItem);
                             }
@@ -1022,11 +1039,10 @@ namespace MIMETIA.Mitsubishi_Q
                             TagItem.QSoftElement = StartItem.QSoftElement;
                             TagItem.QAddressNumber = StartItem.QAddressNumber + i;
                             TagItem.Address = TagItem.QSoftElement.ToString() + TagItem.QAddressNumber.ToString().PadLeft(5, '0');
-                            // Reply words arrive low byte first. Converting the group and taking
-                            // its bytes again swaps them. For example, bytes 34 12 give "3412",
-                            // which is 0x3412, whose bytes are 12 34, so Value becomes "1234".
-                            byte[] li = BitConverter.GetBytes(System.Convert.ToUInt16(taps[i].ToString(), 16));
-                            TagItem.Value = Regex.Replace(BitConverter.ToString(li), "-", "");
+                            // Reply words arrive low byte first. Value keeps this word and the next
+                            // (zero past the end) as raw bytes; ReturnRead turns them into the
+                            // point's DataType.
+                            TagItem.Value = recdata.Skip(11 + i * 2).Concat(new byte[4]).Take(4).ToArray();
                             Nodes.Add(TagItem);
                         }//for
 

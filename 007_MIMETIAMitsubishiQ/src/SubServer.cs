@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 using System.Xml;
 using MIMETIA.Interface;
-using MIMETIA.Interface.Log;
+using RedisService;
 
 namespace MIMETIA.Mitsubishi_Q
 {
@@ -25,7 +25,7 @@ namespace MIMETIA.Mitsubishi_Q
         }
         private void DeviceOperation(object obj)
         {
-
+            operationQ = new Operation(DeviceItem);
         }
 
 

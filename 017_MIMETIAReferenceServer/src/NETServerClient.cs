@@ -5,7 +5,7 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using MIMETIA.Interface;
-using MIMETIA.Interface.Log;
+using RedisService;
 using MIMETIA.Interface.NeWork;
 using MIMETIA.Interface.SubEnum;
 
@@ -90,8 +90,6 @@ namespace MIMETIA.Reference.Server
         {
             this.subDevices = subDevices;
             ScriptionNodes = new List<KeyValuePair<ISubNode, NodeValue>>();
-            Thread ScriptionThread = new Thread(Subscription);
-            ScriptionThread.Start();
         }
         #endregion
         #region 订阅区
@@ -239,6 +237,9 @@ namespace MIMETIA.Reference.Server
         /// </summary>
         public void ActionRun()
         {
+            // Started once TcpClient is set: the loop ends when it finds no connected TcpClient.
+            Thread ScriptionThread = new Thread(Subscription);
+            ScriptionThread.Start();
             try
             {
                 TcpClient.GetStream().BeginRead(buffer, 0, buffer.Length, TCPCallBack, this);
@@ -689,10 +690,8 @@ namespace MIMETIA.Reference.Server
             {
                 if (TcpClient != null && TcpClient.Connected)
                 {
-                    TcpClient.GetStream().BeginWrite(data, 0, data.Length, ar =>
-                    {
-                        TcpClient.GetStream().EndWrite(ar);
-                    }, null);
+                    // Written inside the try, so a client that is already gone is only logged.
+                    TcpClient.GetStream().Write(data, 0, data.Length);
                     return true;
                 }
                 else

@@ -7,7 +7,8 @@ namespace MIMETIA.Reference.Server
     using System.Xml;
     using System.Linq;
     using MIMETIA.Interface;
-    using MIMETIA.Interface.Log;
+    using RedisService;
+    using ILog = RedisService.Log;
 
     /// <summary>
     /// ModbusTcp得通訊伺服器

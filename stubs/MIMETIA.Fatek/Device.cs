@@ -1,0 +1,28 @@
+// Stand-in for the Fatek FBs PLC driver (MIMETIA.Fatek), which is not in the tree: the device model and a
+// server that holds it, with the members the reference server (017) calls. It opens no link to a PLC.
+using System.Collections.Concurrent;
+using MIMETIA.Interface;
+
+namespace MIMETIA.Fatek
+{
+    public class Device : ISubDevice
+    {
+        public byte DeviceNo { get; set; }
+        public bool[] OperationFlag { get; set; }
+        public ConcurrentBag<ISubNode> SubItems { get; set; }
+        public ConcurrentBag<ISubNode> SystemItems { get; set; }
+        public string Name { get; set; }
+        public int DeviceType { get; set; }
+        public long Timestamp { get; set; }
+    }
+
+    public class SubServer : MIMETIA.Interface.SubServer
+    {
+        public Device DeviceItem { get; }
+
+        public SubServer(Device DeviceItem)
+        {
+            this.DeviceItem = DeviceItem;
+        }
+    }
+}
