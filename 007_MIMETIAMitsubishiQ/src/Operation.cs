@@ -1103,7 +1103,7 @@ namespace MIMETIA.Mitsubishi_Q
                                         if (item.QSoftElement == theitem.QSoftElement && item.QAddressNumber == theitem.QAddressNumber)
                                         {
                                             theitem.Write = false;
-                                            theitem.OperationFlag = !duOperation.ReadFlag;
+                                            theitem.OperationFlag = !duOperation.WriteFlag;
                                             break;
                                         }
                                     }
@@ -1171,7 +1171,7 @@ namespace MIMETIA.Mitsubishi_Q
                                         if (item.QSoftElement == theitem.QSoftElement && item.QAddressNumber == theitem.QAddressNumber)
                                         {
                                             theitem.Write = false;
-                                            theitem.OperationFlag = !duOperation.ReadFlag;
+                                            theitem.OperationFlag = !duOperation.WriteFlag;
                                             break;
                                         }
                                     }

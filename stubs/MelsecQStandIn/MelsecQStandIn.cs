@@ -30,7 +30,6 @@ namespace MelsecQStandIn
         public MelsecQStandIn(int port)
         {
             listener = new TcpListener(IPAddress.Loopback, port);
-            listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             listener.Start();
             new Thread(Accept) { IsBackground = true }.Start();
         }
