@@ -34,9 +34,9 @@ namespace MIMETIA.Interface.NeWork
         public event NetCompleteEventHandler NetComplete;
 
         /// <summary>
-        /// Reply timeout in milliseconds.
+        /// Connect and reply timeout in milliseconds.
         /// </summary>
-        public int TimeOut { get; set; } = 1000;
+        private const int TimeOut = 1000;
 
         public void Send(NetServer netServer, NetCallback<T> netCallback, byte[] data)
         {

@@ -29,9 +29,6 @@ namespace MIMETIA.Interface
         bool[] OperationFlag { get; set; }
         ConcurrentBag<ISubNode> SubItems { get; set; }
         ConcurrentBag<ISubNode> SystemItems { get; set; }
-        string Name { get; set; }
-        int DeviceType { get; set; }
-        long Timestamp { get; set; }
     }
 
     /// <summary>

@@ -1,5 +1,5 @@
-// Stand-in for the Fatek FBs PLC driver (MIMETIA.Fatek), which is not in the tree: the device model and a
-// server that holds it, with the members the reference server (017) calls. It opens no link to a PLC.
+// Stand-in for the Fatek FBs PLC driver (MIMETIA.Fatek), which is not in the tree: the device model and the
+// server built from it, with the members the reference server (017) calls. It opens no link to a PLC.
 using System.Collections.Concurrent;
 using MIMETIA.Interface;
 
@@ -13,16 +13,12 @@ namespace MIMETIA.Fatek
         public ConcurrentBag<ISubNode> SystemItems { get; set; }
         public string Name { get; set; }
         public int DeviceType { get; set; }
-        public long Timestamp { get; set; }
     }
 
     public class SubServer : MIMETIA.Interface.SubServer
     {
-        public Device DeviceItem { get; }
-
         public SubServer(Device DeviceItem)
         {
-            this.DeviceItem = DeviceItem;
         }
     }
 }
