@@ -4,7 +4,7 @@ using System.Linq;
 using RedisService.Redis;
 using RedisService.DeviceItem;
 using Common;
-using dbHelper;
+using FormSystem.dbHelper;
 using ControllerLib.Communication;
 using ControllerLib.Business.Function;
 using ControllerLib.Business.Model;

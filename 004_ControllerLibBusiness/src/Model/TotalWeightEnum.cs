@@ -3,7 +3,7 @@ using ControllerLib.Business.Convert;
 using ControllerLib.Business.Model.CommonEnum;
 using ControllerLib.Business.Service;
 using ControllerLib.Common;
-using dbHelper.Data;
+using FormSystem.dbHelper;
 using RedisService.Redis;
 
 namespace ControllerLib.Business.Model

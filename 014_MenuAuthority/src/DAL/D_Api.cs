@@ -8,7 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 //
 using FilesOperation;
-using MenuAuthority.dbHelper;
+using FormSystem.dbHelper;
 using MenuAuthority.Common;
 using System.ComponentModel.Composition;
 using ComponentParts;

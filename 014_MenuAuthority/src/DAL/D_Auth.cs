@@ -4,7 +4,7 @@ using System.Text;
 using System.Data;
 using System.Collections;
 using System.Windows.Forms;
-using MenuAuthority.dbHelper;
+using FormSystem.dbHelper;
 
 namespace MenuAuthority.DAL
 {

@@ -1,4 +1,4 @@
-using MenuAuthority.dbHelper;
+using FormSystem.dbHelper;
 using System;
 using System.Data;
 using System.Data.SqlClient;
@@ -14,7 +14,7 @@ namespace MenuAuthority.DAL
             return value == null ? null : value.ToString().Replace("'", "''");
         }
 
-        public SqlDataReader GetLoginInfo(string sUser)
+        public System.Data.Common.DbDataReader GetLoginInfo(string sUser)
         {
             return db.ExecuteReader(string.Format(@"
  select UserNo,t1.UserName,Password,UserNickName,t2.UserGroupNo from t_SYS_User t1

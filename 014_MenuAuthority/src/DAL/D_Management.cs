@@ -1,4 +1,4 @@
-using MenuAuthority.dbHelper;
+using FormSystem.dbHelper;
 using MenuAuthority.Model;
 using System;
 using System.Data;

@@ -4,7 +4,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Collections;
 using System.Collections.Generic;
-using MenuAuthority.dbHelper;
+using FormSystem.dbHelper;
 using MenuAuthority.Model;
 using MenuAuthority.Common;
 

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Text;
-using WorkOrders.dbHelper;
+using FormSystem.dbHelper;
 
 namespace WorkOrders.DAL
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Text;
-using BaseData.dbHelper;
+using FormSystem.dbHelper;
 using System.Data;
 using System.Windows.Forms;
 using System.Collections;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using BaseData.dbHelper;
+using FormSystem.dbHelper;
 using System.Data;
 using System.Data.SqlClient;
 using BaseData.Model;

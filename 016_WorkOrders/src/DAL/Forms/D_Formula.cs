@@ -3,7 +3,7 @@ using System.Data;
 using System.Linq;
 using System.Text;
 using WorkOrders.Common;
-using WorkOrders.dbHelper;
+using FormSystem.dbHelper;
 
 namespace WorkOrders.DAL.Forms
 {

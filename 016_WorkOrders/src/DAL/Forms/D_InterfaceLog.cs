@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Text;
 using WorkOrders.Common;
-using WorkOrders.dbHelper;
+using FormSystem.dbHelper;
 using WorkOrders.Model;
 
 namespace WorkOrders.DAL.Forms
