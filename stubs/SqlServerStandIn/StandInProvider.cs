@@ -1,0 +1,238 @@
+// Stand-in for SQL Server (System.Data.SqlClient): an ADO.NET provider over SQLite through Mono's
+// Mono.Data.Sqlite. Each command's T-SQL is rewritten to SQLite (TSqlRewriter) before it runs, and a
+// new database is created from the project's schema script on first open. Selected by the
+// "DbProvider" appSetting = "SqlServerStandIn" with this factory registered in <DbProviderFactories>.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.IO;
+using System.Text.RegularExpressions;
+using Mono.Data.Sqlite;
+
+namespace SqlServerStandIn
+{
+    public sealed class SqlServerStandInFactory : DbProviderFactory
+    {
+        public static readonly SqlServerStandInFactory Instance = new SqlServerStandInFactory();
+
+        public override DbConnection CreateConnection() { return new StandInConnection(); }
+        public override DbCommand CreateCommand() { return new StandInCommand(); }
+        public override DbParameter CreateParameter() { return new SqliteParameter(); }
+        public override DbDataAdapter CreateDataAdapter() { return new StandInDataAdapter(); }
+        public override DbCommandBuilder CreateCommandBuilder() { return new StandInCommandBuilder(); }
+    }
+
+    /// <summary>
+    /// Connection string: "Data Source=&lt;file&gt;[;Schema=&lt;script&gt;]". Without Schema, the script is
+    /// Database/Schema.sql beside the program (or beside this assembly).
+    /// </summary>
+    public sealed class StandInConnection : DbConnection
+    {
+        private static readonly object initLock = new object();
+        private string connectionString = "";
+        internal readonly SqliteConnection Inner = new SqliteConnection();
+
+        public override string ConnectionString
+        {
+            get { return connectionString; }
+            set { connectionString = value ?? ""; }
+        }
+        public override string Database { get { return "main"; } }
+        public override string DataSource { get { return Inner.DataSource; } }
+        public override string ServerVersion { get { return Inner.ServerVersion; } }
+        public override ConnectionState State { get { return Inner.State; } }
+        public override void ChangeDatabase(string databaseName) { }
+        public override void Close() { Inner.Close(); }
+
+        public override void Open()
+        {
+            var b = new DbConnectionStringBuilder { ConnectionString = connectionString };
+            string schema = b.ContainsKey("Schema") ? b["Schema"].ToString() : null;
+            b.Remove("Schema");
+            Inner.ConnectionString = b.ConnectionString;
+            Inner.Open();
+            lock (initLock)
+            {
+                using (var cmd = Inner.CreateCommand())
+                {
+                    cmd.CommandText = "select count(*) from sqlite_master where type='table'";
+                    if (Convert.ToInt64(cmd.ExecuteScalar()) == 0) LoadSchema(schema ?? FindSchema());
+                }
+            }
+        }
+
+        private static string FindSchema()
+        {
+            foreach (var dir in new[] { AppDomain.CurrentDomain.BaseDirectory, Path.GetDirectoryName(typeof(StandInConnection).Assembly.Location) })
+            {
+                var path = Path.Combine(dir ?? "", "Database", "Schema.sql");
+                if (File.Exists(path)) return path;
+            }
+            throw new FileNotFoundException("Database/Schema.sql not found beside the program");
+        }
+
+        /// <summary>Runs the script's GO batches, skipping stored procedures (SQLite has none).</summary>
+        private void LoadSchema(string path)
+        {
+            string text = File.ReadAllText(path);
+            using (var tran = Inner.BeginTransaction())
+            {
+                foreach (var batch in Regex.Split(text, @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
+                {
+                    string body = Regex.Replace(batch, @"--[^\n]*", "").Trim();
+                    if (body == "" || Regex.IsMatch(body, @"^CREATE\s+PROC", RegexOptions.IgnoreCase)) continue;
+                    body = Regex.Replace(body, @"\bint\s+IDENTITY\s*\(\s*1\s*,\s*1\s*\)\s+PRIMARY\s+KEY", "INTEGER PRIMARY KEY AUTOINCREMENT", RegexOptions.IgnoreCase);
+                    body = Regex.Replace(body, @"\bn?varchar\s*\(\s*max\s*\)", "text", RegexOptions.IgnoreCase);
+                    using (var cmd = Inner.CreateCommand())
+                    {
+                        cmd.Transaction = tran;
+                        cmd.CommandText = TSqlRewriter.Rewrite(body, null);
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+                tran.Commit();
+            }
+        }
+
+        /// <summary>The columns an insert without a column list fills: all but the identity.</summary>
+        internal List<string> InsertColumns(string table)
+        {
+            var cols = new List<string>();
+            using (var cmd = Inner.CreateCommand())
+            {
+                cmd.CommandText = "pragma table_info(\"" + table.Replace("\"", "") + "\")";
+                using (var r = cmd.ExecuteReader())
+                {
+                    while (r.Read())
+                    {
+                        bool identity = Convert.ToInt32(r["pk"]) == 1 && string.Equals(r["type"].ToString(), "INTEGER", StringComparison.OrdinalIgnoreCase);
+                        if (!identity) cols.Add("\"" + r["name"] + "\"");
+                    }
+                }
+            }
+            return cols;
+        }
+
+        protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
+        {
+            return new StandInTransaction(this, Inner.BeginTransaction());
+        }
+
+        protected override DbCommand CreateDbCommand() { return new StandInCommand { Connection = this }; }
+
+        protected override DbProviderFactory DbProviderFactory { get { return SqlServerStandInFactory.Instance; } }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) Inner.Dispose();
+            base.Dispose(disposing);
+        }
+    }
+
+    public sealed class StandInTransaction : DbTransaction
+    {
+        private readonly StandInConnection connection;
+        internal readonly SqliteTransaction Inner;
+
+        internal StandInTransaction(StandInConnection connection, SqliteTransaction inner)
+        {
+            this.connection = connection;
+            Inner = inner;
+        }
+        public override IsolationLevel IsolationLevel { get { return Inner.IsolationLevel; } }
+        protected override DbConnection DbConnection { get { return connection; } }
+        public override void Commit() { Inner.Commit(); }
+        public override void Rollback() { Inner.Rollback(); }
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) Inner.Dispose();
+            base.Dispose(disposing);
+        }
+    }
+
+    /// <summary>Holds the T-SQL text; runs its SQLite rewrite.</summary>
+    public sealed class StandInCommand : DbCommand
+    {
+        private readonly SqliteCommand inner = new SqliteCommand();
+        private StandInConnection connection;
+        private StandInTransaction transaction;
+
+        public override string CommandText { get; set; }
+        public override int CommandTimeout { get { return inner.CommandTimeout; } set { inner.CommandTimeout = value; } }
+        public override CommandType CommandType { get; set; } = CommandType.Text;
+        public override bool DesignTimeVisible { get; set; }
+        public override UpdateRowSource UpdatedRowSource { get; set; }
+
+        protected override DbConnection DbConnection
+        {
+            get { return connection; }
+            set { connection = (StandInConnection)value; inner.Connection = connection == null ? null : connection.Inner; }
+        }
+        protected override DbTransaction DbTransaction
+        {
+            get { return transaction; }
+            set { transaction = (StandInTransaction)value; inner.Transaction = transaction == null ? null : transaction.Inner; }
+        }
+        protected override DbParameterCollection DbParameterCollection { get { return inner.Parameters; } }
+        protected override DbParameter CreateDbParameter() { return inner.CreateParameter(); }
+
+        private SqliteCommand Prepared()
+        {
+            if (CommandType != CommandType.Text)
+                throw new NotSupportedException("The SQL Server stand-in runs no stored procedures");
+            inner.CommandText = TSqlRewriter.Rewrite(CommandText ?? "", connection == null ? null : (Func<string, List<string>>)connection.InsertColumns);
+            return inner;
+        }
+
+        public override int ExecuteNonQuery() { return Prepared().ExecuteNonQuery(); }
+        /// <summary>SQLite's integers are 64-bit; SQL Server answers COUNT(..) with an int.</summary>
+        public override object ExecuteScalar()
+        {
+            var v = Prepared().ExecuteScalar();
+            return v is long l && l >= int.MinValue && l <= int.MaxValue ? (object)(int)l : v;
+        }
+        protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) { return Prepared().ExecuteReader(behavior); }
+        public override void Cancel() { inner.Cancel(); }
+        public override void Prepare() { }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) inner.Dispose();
+            base.Dispose(disposing);
+        }
+    }
+
+    public sealed class StandInDataAdapter : DbDataAdapter
+    {
+        public event EventHandler<RowUpdatingEventArgs> RowUpdating;
+
+        protected override void OnRowUpdating(RowUpdatingEventArgs value)
+        {
+            RowUpdating?.Invoke(this, value);
+        }
+    }
+
+    /// <summary>Builds insert/update/delete for a one-table select (keyed on its primary key).</summary>
+    public sealed class StandInCommandBuilder : DbCommandBuilder
+    {
+        public StandInCommandBuilder()
+        {
+            QuotePrefix = "\"";
+            QuoteSuffix = "\"";
+        }
+
+        protected override void ApplyParameterInfo(DbParameter parameter, DataRow row, StatementType statementType, bool whereClause) { }
+        protected override string GetParameterName(int parameterOrdinal) { return "@p" + parameterOrdinal; }
+        protected override string GetParameterName(string parameterName) { return "@" + parameterName; }
+        protected override string GetParameterPlaceholder(int parameterOrdinal) { return "@p" + parameterOrdinal; }
+
+        protected override void SetRowUpdatingHandler(DbDataAdapter adapter)
+        {
+            var a = (StandInDataAdapter)adapter;
+            if (adapter == DataAdapter) a.RowUpdating -= Handler; else a.RowUpdating += Handler;
+        }
+
+        private void Handler(object sender, RowUpdatingEventArgs e) { RowUpdatingHandler(e); }
+    }
+}
