@@ -222,7 +222,19 @@ namespace SqlServerStandIn
             QuoteSuffix = "\"";
         }
 
-        protected override void ApplyParameterInfo(DbParameter parameter, DataRow row, StatementType statementType, bool whereClause) { }
+        /// <summary>Types each parameter from its column, so values bind as the column stores them.</summary>
+        protected override void ApplyParameterInfo(DbParameter parameter, DataRow row, StatementType statementType, bool whereClause)
+        {
+            if (parameter.SourceColumnNullMapping) return;
+            var type = row["DataType"] as Type;
+            if (type == typeof(DateTime)) parameter.DbType = DbType.DateTime;
+            else if (type == typeof(decimal)) parameter.DbType = DbType.Decimal;
+            else if (type == typeof(long)) parameter.DbType = DbType.Int64;
+            else if (type == typeof(int)) parameter.DbType = DbType.Int32;
+            else if (type == typeof(bool)) parameter.DbType = DbType.Boolean;
+            else if (type == typeof(double)) parameter.DbType = DbType.Double;
+            else parameter.DbType = DbType.String;
+        }
         protected override string GetParameterName(int parameterOrdinal) { return "@p" + parameterOrdinal; }
         protected override string GetParameterName(string parameterName) { return "@" + parameterName; }
         protected override string GetParameterPlaceholder(int parameterOrdinal) { return "@p" + parameterOrdinal; }
