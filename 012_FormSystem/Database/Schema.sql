@@ -703,8 +703,8 @@ BEGIN
     FROM t_MFG_WeighingRecord WHERE WorkOrderNo = @WorkOrderNo AND IsValid = 1 AND MaterialNo <> ''
     GROUP BY MaterialNo;
     UPDATE m SET Stock = ISNULL((SELECT SUM(s.SignedQty) * 1000 FROM t_BAS_BucketStock s
-        WHERE s.MaterialNo = m.MaterialNo AND s.Validflag = 1 AND ISNUMERIC(RIGHT(s.BucketNo, 2)) = 1
-          AND CAST(RIGHT(s.BucketNo, 2) AS int) <= @MachineNum), 0)
+        WHERE s.MaterialNo = m.MaterialNo AND s.Validflag = 1
+          AND CASE WHEN ISNUMERIC(RIGHT(s.BucketNo, 2)) = 1 THEN CAST(RIGHT(s.BucketNo, 2) AS int) END <= @MachineNum), 0)
     FROM #M m;
 
     DECLARE @in nvarchar(max) = '', @sql nvarchar(max);
