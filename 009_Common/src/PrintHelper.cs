@@ -201,9 +201,7 @@ namespace Common
 
         void printDocument_BeginPrint(object sender, PrintEventArgs e)
         {
-            // Landscape is always set to false here, so the Landscape property has no effect on
-            // the page.
-            printDocument.DefaultPageSettings.Landscape = false;
+            printDocument.DefaultPageSettings.Landscape = Landscape;
 
             // This dialog is only configured and never shown. It only acts through the changes it
             // makes to the shared document's settings.
@@ -250,7 +248,7 @@ namespace Common
             //Print Footer
             DrawFooter(e);
 
-            int maximumHeight = e.MarginBounds.Height;
+            int maximumHeight = e.MarginBounds.Bottom;
 
             if (HeaderRows != null)
             {
@@ -309,17 +307,17 @@ namespace Common
                         {
                             Pen newPen = new Pen(printColumn.Brush);
 
-                            if (printColumn.TopLine == LineStye.Solid)
+                            if (printColumn.BottomLine == LineStye.Solid)
                             {
                                 newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                                 newPen.Width = 1;
                             }
-                            if (printColumn.TopLine == LineStye.Dot)
+                            if (printColumn.BottomLine == LineStye.Dot)
                             {
                                 newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                                 newPen.Width = 1;
                             }
-                            if (printColumn.TopLine == LineStye.Bold)
+                            if (printColumn.BottomLine == LineStye.Bold)
                             {
                                 newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                                 newPen.Width = 4;
@@ -330,17 +328,17 @@ namespace Common
                         {
                             Pen newPen = new Pen(printColumn.Brush);
 
-                            if (printColumn.TopLine == LineStye.Solid)
+                            if (printColumn.LeftLine == LineStye.Solid)
                             {
                                 newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                                 newPen.Width = 1;
                             }
-                            if (printColumn.TopLine == LineStye.Dot)
+                            if (printColumn.LeftLine == LineStye.Dot)
                             {
                                 newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                                 newPen.Width = 1;
                             }
-                            if (printColumn.TopLine == LineStye.Bold)
+                            if (printColumn.LeftLine == LineStye.Bold)
                             {
                                 newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                                 newPen.Width = 4;
@@ -351,17 +349,17 @@ namespace Common
                         {
                             Pen newPen = new Pen(printColumn.Brush);
 
-                            if (printColumn.TopLine == LineStye.Solid)
+                            if (printColumn.RightLine == LineStye.Solid)
                             {
                                 newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                                 newPen.Width = 1;
                             }
-                            if (printColumn.TopLine == LineStye.Dot)
+                            if (printColumn.RightLine == LineStye.Dot)
                             {
                                 newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                                 newPen.Width = 1;
                             }
-                            if (printColumn.TopLine == LineStye.Bold)
+                            if (printColumn.RightLine == LineStye.Bold)
                             {
                                 newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                                 newPen.Width = 4;
@@ -382,7 +380,7 @@ namespace Common
                                     }
                                     else
                                     {
-                                        double parsedValue = Math.Floor(double.Parse(wordWidth.ToString()) / double.Parse("2"));
+                                        double parsedValue = Math.Floor(double.Parse((printColumn.Width - wordWidth).ToString()) / double.Parse("2"));
                                         int multiplyBy = int.Parse(parsedValue.ToString());
                                         e.Graphics.DrawString(printColumn.Value, printColumn.Font, printColumn.Brush, X + multiplyBy, y, new StringFormat());
                                     }
@@ -396,7 +394,7 @@ namespace Common
                         }
                         else
                         {
-                            double parsedValue = Math.Floor(double.Parse(textLength.ToString()) / double.Parse("2"));
+                            double parsedValue = Math.Floor(double.Parse((Rows[linesPrinted].Height - textLength).ToString()) / double.Parse("2"));
                             int multiplyBy = int.Parse(parsedValue.ToString());
                             switch (printColumn.TextAlignment)
                             {
@@ -451,17 +449,17 @@ namespace Common
                 {
                     Pen newPen = new Pen(Rows[linesPrinted].Brush);
 
-                    if (Rows[linesPrinted].TopLine == LineStye.Solid)
+                    if (Rows[linesPrinted].BottomLine == LineStye.Solid)
                     {
                         newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         newPen.Width = 1;
                     }
-                    if (Rows[linesPrinted].TopLine == LineStye.Dot)
+                    if (Rows[linesPrinted].BottomLine == LineStye.Dot)
                     {
                         newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                         newPen.Width = 1;
                     }
-                    if (Rows[linesPrinted].TopLine == LineStye.Bold)
+                    if (Rows[linesPrinted].BottomLine == LineStye.Bold)
                     {
                         newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         newPen.Width = 4;
@@ -472,17 +470,17 @@ namespace Common
                 {
                     Pen newPen = new Pen(Rows[linesPrinted].Brush);
 
-                    if (Rows[linesPrinted].TopLine == LineStye.Solid)
+                    if (Rows[linesPrinted].LeftLine == LineStye.Solid)
                     {
                         newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         newPen.Width = 1;
                     }
-                    if (Rows[linesPrinted].TopLine == LineStye.Dot)
+                    if (Rows[linesPrinted].LeftLine == LineStye.Dot)
                     {
                         newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                         newPen.Width = 1;
                     }
-                    if (Rows[linesPrinted].TopLine == LineStye.Bold)
+                    if (Rows[linesPrinted].LeftLine == LineStye.Bold)
                     {
                         newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         newPen.Width = 4;
@@ -493,17 +491,17 @@ namespace Common
                 {
                     Pen newPen = new Pen(Rows[linesPrinted].Brush);
 
-                    if (Rows[linesPrinted].TopLine == LineStye.Solid)
+                    if (Rows[linesPrinted].RightLine == LineStye.Solid)
                     {
                         newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         newPen.Width = 1;
                     }
-                    if (Rows[linesPrinted].TopLine == LineStye.Dot)
+                    if (Rows[linesPrinted].RightLine == LineStye.Dot)
                     {
                         newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                         newPen.Width = 1;
                     }
-                    if (Rows[linesPrinted].TopLine == LineStye.Bold)
+                    if (Rows[linesPrinted].RightLine == LineStye.Bold)
                     {
                         newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         newPen.Width = 4;
@@ -511,16 +509,10 @@ namespace Common
                     e.Graphics.DrawLine(newPen, e.MarginBounds.Right, y, e.MarginBounds.Right, y + Rows[linesPrinted].Height);
                 }
                 // The row index advances here, after the row is drawn and before the page-full
-                // test. This means the row that crosses the limit is printed in full on this page,
-                // and the next page starts with the row after it.
+                // test, which asks whether the next row still fits above the footer.
                 y += Rows[linesPrinted++].Height;
 
-                // y includes the top margin and the header height, but maximumHeight is the
-                // margin-bounds height minus the footer height, which does not include the top
-                // margin. For example, a top margin of 25, margin height of 500, headers of 40 and
-                // footers of 30 give maximumHeight 470, so body rows stop once y reaches 470 and
-                // not 495.
-                if (y >= maximumHeight)
+                if (linesPrinted < Rows.Count && y + Rows[linesPrinted].Height > maximumHeight)
                 {
                     // Setting HasMorePages makes the print system raise PrintPage again. The next
                     // call starts at the row held in linesPrinted.
@@ -579,9 +571,7 @@ namespace Common
                     {
                         Pen newPen = new Pen(printColumn.Brush);
 
-                        // The style of every column border comes from the column's TopLine. The
-                        // BottomLine, LeftLine and RightLine values only decide whether that
-                        // border is drawn.
+                        // Each column border takes its style from its own line value.
                         if (printColumn.TopLine == LineStye.Solid)
                         {
                             newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
@@ -606,17 +596,17 @@ namespace Common
                     {
                         Pen newPen = new Pen(printColumn.Brush);
 
-                        if (printColumn.TopLine == LineStye.Solid)
+                        if (printColumn.BottomLine == LineStye.Solid)
                         {
                             newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                             newPen.Width = 1;
                         }
-                        if (printColumn.TopLine == LineStye.Dot)
+                        if (printColumn.BottomLine == LineStye.Dot)
                         {
                             newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                             newPen.Width = 1;
                         }
-                        if (printColumn.TopLine == LineStye.Bold)
+                        if (printColumn.BottomLine == LineStye.Bold)
                         {
                             newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                             newPen.Width = 4;
@@ -627,17 +617,17 @@ namespace Common
                     {
                         Pen newPen = new Pen(printColumn.Brush);
 
-                        if (printColumn.TopLine == LineStye.Solid)
+                        if (printColumn.LeftLine == LineStye.Solid)
                         {
                             newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                             newPen.Width = 1;
                         }
-                        if (printColumn.TopLine == LineStye.Dot)
+                        if (printColumn.LeftLine == LineStye.Dot)
                         {
                             newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                             newPen.Width = 1;
                         }
-                        if (printColumn.TopLine == LineStye.Bold)
+                        if (printColumn.LeftLine == LineStye.Bold)
                         {
                             newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                             newPen.Width = 4;
@@ -648,17 +638,17 @@ namespace Common
                     {
                         Pen newPen = new Pen(printColumn.Brush);
 
-                        if (printColumn.TopLine == LineStye.Solid)
+                        if (printColumn.RightLine == LineStye.Solid)
                         {
                             newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                             newPen.Width = 1;
                         }
-                        if (printColumn.TopLine == LineStye.Dot)
+                        if (printColumn.RightLine == LineStye.Dot)
                         {
                             newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                             newPen.Width = 1;
                         }
-                        if (printColumn.TopLine == LineStye.Bold)
+                        if (printColumn.RightLine == LineStye.Bold)
                         {
                             newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                             newPen.Width = 4;
@@ -666,13 +656,12 @@ namespace Common
                         e.Graphics.DrawLine(newPen, X + printColumn.Width, y, X + printColumn.Width, y + row.Height);
                     }
                     // When the text is at least as tall as the row, it is drawn from the row's top
-                    // edge. Otherwise it is moved down by half its own measured height. For
-                    // example, text 14 high in a 30 high row is drawn at y + 7.
+                    // edge. Otherwise it is moved down by half the space left in the row. For
+                    // example, text 14 high in a 30 high row is drawn at y + 8.
                     if (textLength >= row.Height)
                     {
-                        // In this branch, Center moves the text by half the text width, not half
-                        // the space left in the column. For example, text 40 wide is drawn at X +
-                        // 20 whatever the column width is.
+                        // In this branch, Center moves the text by half the space left in the
+                        // column. For example, text 40 wide in a column 100 wide is drawn at X + 30.
                         switch (printColumn.TextAlignment)
                         {
                             case TextAlignment.Left:
@@ -688,7 +677,7 @@ namespace Common
                                 }
                                 else
                                 {
-                                    double parsedValue = Math.Floor(double.Parse(wordWidth.ToString()) / double.Parse("2"));
+                                    double parsedValue = Math.Floor(double.Parse((printColumn.Width - wordWidth).ToString()) / double.Parse("2"));
                                     int multiplyBy = int.Parse(parsedValue.ToString());
                                     e.Graphics.DrawString(printColumn.Value, printColumn.Font, printColumn.Brush, X + multiplyBy, y, new StringFormat());
                                 }
@@ -706,9 +695,9 @@ namespace Common
                     }
                     else
                     {
-                        // The floor and the parsing give a whole number, half the measured text
-                        // height, rounded down. For example, a height of 15 gives 7.
-                        double parsedValue = Math.Floor(double.Parse(textLength.ToString()) / double.Parse("2"));
+                        // The floor and the parsing give a whole number, half the space left in
+                        // the row, rounded down. For example, text 15 high in a row 30 high gives 7.
+                        double parsedValue = Math.Floor(double.Parse((row.Height - textLength).ToString()) / double.Parse("2"));
                         int multiplyBy = int.Parse(parsedValue.ToString());
                       
                         // For Center, the x offset is half the space left in the column. For
@@ -751,9 +740,7 @@ namespace Common
                 {
                     Pen newPen = new Pen(row.Brush);
 
-                    // The pen for each row border is picked from TopLine, even for the bottom,
-                    // left and right borders. A TopLine value other than Solid, Dot or Bold leaves
-                    // the pen at its defaults.
+                    // The pen for each row border is picked from that border's own line value.
                     if (row.TopLine == LineStye.Solid)
                     {
                         newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
@@ -777,17 +764,17 @@ namespace Common
                 {
                     Pen newPen = new Pen(row.Brush);
 
-                    if (row.TopLine == LineStye.Solid)
+                    if (row.BottomLine == LineStye.Solid)
                     {
                         newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         newPen.Width = 1;
                     }
-                    if (row.TopLine == LineStye.Dot)
+                    if (row.BottomLine == LineStye.Dot)
                     {
                         newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                         newPen.Width = 1;
                     }
-                    if (row.TopLine == LineStye.Bold)
+                    if (row.BottomLine == LineStye.Bold)
                     {
                         newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         newPen.Width = 4;
@@ -798,17 +785,17 @@ namespace Common
                 {
                     Pen newPen = new Pen(row.Brush);
 
-                    if (row.TopLine == LineStye.Solid)
+                    if (row.LeftLine == LineStye.Solid)
                     {
                         newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         newPen.Width = 1;
                     }
-                    if (row.TopLine == LineStye.Dot)
+                    if (row.LeftLine == LineStye.Dot)
                     {
                         newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                         newPen.Width = 1;
                     }
-                    if (row.TopLine == LineStye.Bold)
+                    if (row.LeftLine == LineStye.Bold)
                     {
                         newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         newPen.Width = 4;
@@ -819,17 +806,17 @@ namespace Common
                 {
                     Pen newPen = new Pen(row.Brush);
 
-                    if (row.TopLine == LineStye.Solid)
+                    if (row.RightLine == LineStye.Solid)
                     {
                         newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         newPen.Width = 1;
                     }
-                    if (row.TopLine == LineStye.Dot)
+                    if (row.RightLine == LineStye.Dot)
                     {
                         newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                         newPen.Width = 1;
                     }
-                    if (row.TopLine == LineStye.Bold)
+                    if (row.RightLine == LineStye.Bold)
                     {
                         newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         newPen.Width = 4;
@@ -889,17 +876,17 @@ namespace Common
                     {
                         Pen newPen = new Pen(printColumn.Brush);
 
-                        if (printColumn.TopLine == LineStye.Solid)
+                        if (printColumn.BottomLine == LineStye.Solid)
                         {
                             newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                             newPen.Width = 1;
                         }
-                        if (printColumn.TopLine == LineStye.Dot)
+                        if (printColumn.BottomLine == LineStye.Dot)
                         {
                             newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                             newPen.Width = 1;
                         }
-                        if (printColumn.TopLine == LineStye.Bold)
+                        if (printColumn.BottomLine == LineStye.Bold)
                         {
                             newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                             newPen.Width = 4;
@@ -912,17 +899,17 @@ namespace Common
                     {
                         Pen newPen = new Pen(printColumn.Brush);
 
-                        if (printColumn.TopLine == LineStye.Solid)
+                        if (printColumn.LeftLine == LineStye.Solid)
                         {
                             newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                             newPen.Width = 1;
                         }
-                        if (printColumn.TopLine == LineStye.Dot)
+                        if (printColumn.LeftLine == LineStye.Dot)
                         {
                             newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                             newPen.Width = 1;
                         }
-                        if (printColumn.TopLine == LineStye.Bold)
+                        if (printColumn.LeftLine == LineStye.Bold)
                         {
                             newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                             newPen.Width = 4;
@@ -934,17 +921,17 @@ namespace Common
                     {
                         Pen newPen = new Pen(printColumn.Brush);
 
-                        if (printColumn.TopLine == LineStye.Solid)
+                        if (printColumn.RightLine == LineStye.Solid)
                         {
                             newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                             newPen.Width = 1;
                         }
-                        if (printColumn.TopLine == LineStye.Dot)
+                        if (printColumn.RightLine == LineStye.Dot)
                         {
                             newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                             newPen.Width = 1;
                         }
-                        if (printColumn.TopLine == LineStye.Bold)
+                        if (printColumn.RightLine == LineStye.Bold)
                         {
                             newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                             newPen.Width = 4;
@@ -967,7 +954,7 @@ namespace Common
                                 }
                                 else
                                 {
-                                    double parsedValue = Math.Floor(double.Parse(wordWidth.ToString()) / double.Parse("2"));
+                                    double parsedValue = Math.Floor(double.Parse((printColumn.Width - wordWidth).ToString()) / double.Parse("2"));
                                     int multiplyBy = int.Parse(parsedValue.ToString());
                                     e.Graphics.DrawString(printColumn.Value, printColumn.Font, printColumn.Brush, X + multiplyBy, y - FooterRows[i].Height, new StringFormat());
                                 }
@@ -981,7 +968,7 @@ namespace Common
                     }
                     else
                     {
-                        double parsedValue = Math.Floor(double.Parse(textLength.ToString()) / double.Parse("2"));
+                        double parsedValue = Math.Floor(double.Parse((FooterRows[i].Height - textLength).ToString()) / double.Parse("2"));
                         int multiplyBy = int.Parse(parsedValue.ToString());
                         switch (printColumn.TextAlignment)
                         {
@@ -1037,17 +1024,17 @@ namespace Common
                 {
                     Pen newPen = new Pen(FooterRows[i].Brush);
 
-                    if (FooterRows[i].TopLine == LineStye.Solid)
+                    if (FooterRows[i].BottomLine == LineStye.Solid)
                     {
                         newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         newPen.Width = 1;
                     }
-                    if (FooterRows[i].TopLine == LineStye.Dot)
+                    if (FooterRows[i].BottomLine == LineStye.Dot)
                     {
                         newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                         newPen.Width = 1;
                     }
-                    if (FooterRows[i].TopLine == LineStye.Bold)
+                    if (FooterRows[i].BottomLine == LineStye.Bold)
                     {
                         newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         newPen.Width = 4;
@@ -1058,17 +1045,17 @@ namespace Common
                 {
                     Pen newPen = new Pen(FooterRows[i].Brush);
 
-                    if (FooterRows[i].TopLine == LineStye.Solid)
+                    if (FooterRows[i].LeftLine == LineStye.Solid)
                     {
                         newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         newPen.Width = 1;
                     }
-                    if (FooterRows[i].TopLine == LineStye.Dot)
+                    if (FooterRows[i].LeftLine == LineStye.Dot)
                     {
                         newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                         newPen.Width = 1;
                     }
-                    if (FooterRows[i].TopLine == LineStye.Bold)
+                    if (FooterRows[i].LeftLine == LineStye.Bold)
                     {
                         newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         newPen.Width = 4;
@@ -1079,17 +1066,17 @@ namespace Common
                 {
                     Pen newPen = new Pen(FooterRows[i].Brush);
 
-                    if (FooterRows[i].TopLine == LineStye.Solid)
+                    if (FooterRows[i].RightLine == LineStye.Solid)
                     {
                         newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         newPen.Width = 1;
                     }
-                    if (FooterRows[i].TopLine == LineStye.Dot)
+                    if (FooterRows[i].RightLine == LineStye.Dot)
                     {
                         newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
                         newPen.Width = 1;
                     }
-                    if (FooterRows[i].TopLine == LineStye.Bold)
+                    if (FooterRows[i].RightLine == LineStye.Bold)
                     {
                         newPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         newPen.Width = 4;
