@@ -314,7 +314,8 @@ CREATE TABLE t_MFG_WorkOrder (
     StartTime datetime NULL,
     FinishTime datetime NULL,
     RejectsWeight decimal(18,4) NULL,
-    CreateTime datetime NULL DEFAULT GETDATE()
+    CreateTime datetime NULL DEFAULT GETDATE(),
+    IsJump bit NOT NULL DEFAULT 0
 )
 GO
 CREATE TABLE t_MFG_WorkOrderFormula (

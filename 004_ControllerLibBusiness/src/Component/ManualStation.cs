@@ -1,4 +1,5 @@
 using ControllerLib.Business.Model;
+using CommonEnum = ControllerLib.Business.Model.CommonEnum;
 using System.Collections.Generic;
 
 namespace ControllerLib.Business.Component

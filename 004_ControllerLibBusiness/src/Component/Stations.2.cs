@@ -1,9 +1,6 @@
 using Common;
 using ControllerLib.Business.Model;
-using ControllerLib.Business.Model.BatchSort;
 using ControllerLib.Business.Model.CommonEnum;
-using ControllerLib.Business.Model.NetResultModel;
-using ControllerLib.Constans;
 using ControllerModel;
 using RedisService.DeviceItem;
 using RedisService.Redis;

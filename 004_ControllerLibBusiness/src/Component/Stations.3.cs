@@ -1,7 +1,4 @@
 using ControllerLib.Business.Model;
-using ControllerLibConst;
-using ControllerLibConst.Enum;
-using ControllerLibSetting;
 using ControllerModel;
 using Common;
 using RedisService.DeviceItem;
@@ -14,7 +11,7 @@ using System.Data;
 using System.Linq;
 using System.Threading;
 using ControllerDAL;
-using static Common.Log;
+using static RedisService.Log;
 using ControllerLib.Business.Model.CommonEnum;
 
 namespace ControllerLib.Business.Component

@@ -1,10 +1,7 @@
 using Common;
 using ControllerLib.Business.Convert;
 using ControllerLib.Business.Model;
-using ControllerModel.Data;
-using RedisService;
 using RedisService.DeviceItem;
-using RedisService.Enum;
 using RedisService.Redis;
 using System;
 using System.Collections;
@@ -13,7 +10,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading;
 using System.Windows;
-using static ControllerLib.Business.Model.CommonEnum;
+using ControllerLib.Business.Model.CommonEnum;
 
 namespace ControllerLib.Business.Component
 {

@@ -4,7 +4,6 @@ using ControllerLib.Business.Model.CommonEnum;
 using ControllerModel;
 using Common;
 using ControllerDAL;
-using NetRsDevice;
 using RedisService.DeviceItem;
 using RedisService.Redis;
 using System;

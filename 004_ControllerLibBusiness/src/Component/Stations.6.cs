@@ -1,13 +1,9 @@
 using Common;
 using ControllerDAL;
 using ControllerLib.Business.Convert;
-using ControllerLib.Business.Helper;
 using ControllerLib.Business.Model;
 using ControllerModel;
 using ControllerLib.Business.Model.CommonEnum;
-using NetRsDevice;
-using NetRsDevice.Managed.Bus;
-using NetRsDevice.Managed.RsDevice;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,8 +14,6 @@ namespace ControllerLib.Business.Component
 {
     public partial class Stations
     {
-        public delegate void BarcodeTankNoEventArgs(int TankNo, TankChangeTypeEnum tankChangeTypeEnum, string Value);
-
         public delegate void StationWeighCompleteEventArgs();
 
         #region 自动标定

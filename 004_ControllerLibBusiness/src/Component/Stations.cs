@@ -5,7 +5,7 @@ using RedisService.Redis;
 using RedisService.DeviceItem;
 using Common;
 using FormSystem.dbHelper;
-using ControllerLib.Communication;
+using Group = RedisService.DeviceItem.Group;
 using ControllerLib.Business.Function;
 using ControllerLib.Business.Model;
 using ControllerDAL;

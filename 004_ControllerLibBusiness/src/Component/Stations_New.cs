@@ -9,6 +9,7 @@ using System.Windows.Controls;
 using System.Windows;
 
 using ControllerLib.Business.Model;
+using CommonEnum = ControllerLib.Business.Model.CommonEnum;
 using RedisService.DeviceItem;
 using System.Text.RegularExpressions;
 
@@ -737,7 +738,7 @@ namespace ControllerLib.Business.Component
         /// </summary>
         /// <param name="WorkOrderNo"></param>
         /// <param name="CurrentBatch"></param>
-        public void GetCurrentWorkOrder(out string WorkOrderNo, out int CurrentBatch)
+        public void GetCurrentWorkOrder(ref string WorkOrderNo, ref int CurrentBatch)
         {
             try
             {

@@ -1,4 +1,3 @@
-using ControllerLib.Common;
 using ControllerLib.Business.Model.CommonEnum;
 using System;
 using System.ComponentModel;

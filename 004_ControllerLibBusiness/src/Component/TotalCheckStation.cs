@@ -1,8 +1,7 @@
-using ControllerLib.Business.Component.Algorithm;
 using ControllerLib.Business.Convert;
 using ControllerLib.Business.Model;
 using ControllerLib.Business.Model.CommonEnum;
-using ControllerLib.Common;
+using Common;
 using RedisService.DeviceItem;
 using RedisService.Redis;
 using System;

@@ -1,4 +1,4 @@
-using static ControllerLib.Business.Model.CommonEnum;
+using ControllerLib.Business.Model.CommonEnum;
 
 namespace ControllerLib.Business.Model
 {

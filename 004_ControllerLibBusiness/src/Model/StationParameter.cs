@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using ControllerLib.Business.Model;
 using RedisService.DeviceItem;
-using ControllerModel.Model.Common;
 
 namespace ControllerLib.Business.Model
 {

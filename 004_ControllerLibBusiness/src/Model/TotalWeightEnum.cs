@@ -1,8 +1,6 @@
 using ControllerDAL;
 using ControllerLib.Business.Convert;
 using ControllerLib.Business.Model.CommonEnum;
-using ControllerLib.Business.Service;
-using ControllerLib.Common;
 using FormSystem.dbHelper;
 using RedisService.Redis;
 
