@@ -132,13 +132,13 @@ namespace ControllerLib.Business.Component
         /// <summary>The Start button: doses in the background, unless the hopper already runs.</summary>
         public virtual void Start(object obj)
         {
-            if (!Running) Task.Run(() => Start(out double tare));
+            if (!Running) Task.Factory.StartNew(() => Start(out double tare), TaskCreationOptions.LongRunning);
         }
 
         /// <summary>The Manual button: the operator feeds by hand, the hopper follows the weight until Stop.</summary>
         public virtual void Manual(object obj)
         {
-            if (!Running) Task.Run(() => Run(false, out double tare));
+            if (!Running) Task.Factory.StartNew(() => Run(false, out double tare), TaskCreationOptions.LongRunning);
         }
 
         /// <summary>The Stop button: ends the run with the weight reached.</summary>
@@ -179,9 +179,9 @@ namespace ControllerLib.Business.Component
         private void Run(bool Feed, out double TareWeight)
         {
             double target = Parameter.SetValue, tolerance = Parameter.Tolerance, drop = Parameter.Drop;
-            EmptyRunStart(out TareWeight);
             command = Command.None;
             Running = true;
+            EmptyRunStart(out TareWeight);
             int isError = 0;
             var total = Stopwatch.StartNew();
             var stage = Stopwatch.StartNew();

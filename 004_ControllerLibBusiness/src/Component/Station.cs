@@ -53,6 +53,8 @@ namespace ControllerLib.Business.Component
             {
                 var tank = new BaseTank(Parameter, tankNo, TankControls, redisDbEx, setBucket, SystemState, systemConfig, loginUser);
                 tank.MeasuringComplete += Tank_MeasuringComplete;
+                // A hopper tares on the weight of the moment it starts.
+                tank.PropertyChanged += (sender, e) => { if (e.PropertyName == "Running" && ((BaseTank)sender).Running) ReadWeight(); };
                 tanks.Add(tank);
             }
             this.Tanks = tanks.ToArray();
@@ -81,10 +83,11 @@ namespace ControllerLib.Business.Component
         {
             Parameter.IsComplete = false;
             int run = resets;
-            Task.Run(() =>
+            Task.Factory.StartNew(() =>
             {
                 try
                 {
+                    ReadWeight();
                     MeasuringBucketWeight = Parameter.Weight;
                     // The first station that weighs a barrel takes its empty weight, which moves on with it.
                     if (Parameter.EmptyWeight == 0) Parameter.EmptyWeight = Parameter.Weight;
@@ -113,7 +116,7 @@ namespace ControllerLib.Business.Component
                 if (run != resets) return;
                 Parameter.IsComplete = true;
                 WeighComplete?.Invoke(Number);
-            });
+            }, TaskCreationOptions.LongRunning);
         }
 
         /// <summary>Stops the station's hoppers (their feed off) without a record.</summary>
@@ -166,16 +169,21 @@ namespace ControllerLib.Business.Component
         {
             while (true)
             {
-                try
-                {
-                    if (Tanks.Any(t => t.Running))
-                        Parameter.Weight = int.Parse(redisTIEx.GetHashValue("HT_" + Number + "_12", "Value") ?? "0") / 10d;
-                }
-                catch (Exception ex)
-                {
-                    Log.GetIns().WriteErrorLog(ex, Log.LogType.EveryCycle);
-                }
+                if (Tanks.Any(t => t.Running)) ReadWeight();
                 Thread.Sleep(20);
+            }
+        }
+
+        /// <summary>The scale's weight, from tenths.</summary>
+        private void ReadWeight()
+        {
+            try
+            {
+                Parameter.Weight = int.Parse(redisTIEx.GetHashValue("HT_" + Number + "_12", "Value") ?? "0") / 10d;
+            }
+            catch (Exception ex)
+            {
+                Log.GetIns().WriteErrorLog(ex, Log.LogType.EveryCycle);
             }
         }
     }

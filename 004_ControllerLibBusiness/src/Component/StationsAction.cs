@@ -102,12 +102,14 @@ namespace ControllerLib.Business.Component
                     this.arrLog.Add("当前执行动作" + Step.ToString());
                     new Log().WriteReadmeLog(this.arrLog, Log.LogType.L50, "Step");
                     // Only the step already set in CurrentStep is run. A request for any other
-                    // step is logged and returns without running anything.
+                    // step is logged and returns without running anything, and leaves the
+                    // machine free for the next request.
                     if (this.CurrentStep != Step)
                     {
                         this.arrLog = new ArrayList();
                         this.arrLog.Add(string.Format("当前执行动作{0}和执行动{1}作不相同",CurrentStep.ToString(),Step.ToString()));
                         new Log().WriteReadmeLog(this.arrLog, Log.LogType.L50, "Step");
+                        isAction = false;
                         return;
                     }
                 }
