@@ -82,11 +82,11 @@ namespace ControllerLib.Business.Component
                             redisTIEx.UpdateStringValue("ScaleNo", Number.ToString());
                             //等待切换完成
                             int Num = 0;
-                            // The loop runs while CalibratingScaleNO equals the last value read
-                            // back from ScaleNo, starting from 0. It stops once they differ or AM
-                            // is set. A non-numeric ScaleNo makes int.Parse throw, which is logged
-                            // here and skips the callback.
-                            while (!SystemState.AM && SystemState.CalibratingScaleNO == Num)
+                            // The loop waits until the controller echoes the number in ScaleNo; AM,
+                            // or CalibratingScaleNO moving away from Number, also ends the wait.
+                            // A non-numeric ScaleNo makes int.Parse throw, which is logged here and
+                            // skips the callback.
+                            while (!SystemState.AM && SystemState.CalibratingScaleNO == Number && Num != Number)
                             {
                                 Num = int.Parse((redisTIEx.GetStringValue("ScaleNo")));
                                 System.Threading.Thread.Sleep(200);

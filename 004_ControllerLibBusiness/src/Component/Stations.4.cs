@@ -204,9 +204,8 @@ namespace ControllerLib.Business.Component
                 {
                     return;
                 }
-                // This toggles the scale position. If the scale is confirmed up, it is lowered. If
-                // it is confirmed down, it is raised. When both inputs are set, the raise runs
-                // last and wins.
+                // This toggles the scale position. If the scale is confirmed up, it is lowered;
+                // otherwise, if it is confirmed down, it is raised.
                 if (InputState.RiseConfirm)//输入点报文
                 {
                     var log = new ArrayList();
@@ -217,7 +216,7 @@ namespace ControllerLib.Business.Component
                     StationAction.CurrentStep = ActionSteps.ScaleDown;
                     StationAction.Action(ActionSteps.ScaleDown, false);
                 }
-                if (InputState.DeclineConfirm)//输入点报文
+                else if (InputState.DeclineConfirm)//输入点报文
                 {
                     var log = new ArrayList();
                     log.Add("执行称位上升");
@@ -421,31 +420,29 @@ namespace ControllerLib.Business.Component
                                 case "VibrateON":
                                     if (model.ReadControlAddress.VibrateON == model.WriteControlAddress.VibrateON) break;
                                     // Decimal setpoints are scaled to integers by DecimalDigit and
-                                    // then truncated. For example, VibrateON 1.25 with
-                                    // DecimalDigit 1 becomes Floor(12.5), which is "12". The
-                                    // reader divides by the same power of ten, so 12 reads back as
-                                    // 1.2. The values then stay unequal and the write repeats on
-                                    // every pass.
-                                    redisDbEx.UpdateHashValue($"H{device.Key}", "WriteValue", Math.Floor(model.WriteControlAddress.VibrateON * Math.Pow(10, device.DecimalDigit)).ToString());
+                                    // then rounded, so 0.29 with DecimalDigit 2 is "29" even though
+                                    // 0.29 * 100 is 28.999... in floating point. The reader divides
+                                    // by the same power of ten, so the value reads back equal.
+                                    redisDbEx.UpdateHashValue($"H{device.Key}", "WriteValue", Math.Round(model.WriteControlAddress.VibrateON * Math.Pow(10, device.DecimalDigit)).ToString());
                                     redisDbEx.UpdateStringValue(device.Key, times.ToString(), 90, 13);
                                     redisDbEx.UpdateStringValue(device.Key, "1", 2, 1);
                                     break;
                                 case "VibrateOFF":
                                     if (model.ReadControlAddress.VibrateOFF == model.WriteControlAddress.VibrateOFF) break;
-                                    redisDbEx.UpdateHashValue($"H{device.Key}", "WriteValue", Math.Floor(model.WriteControlAddress.VibrateOFF * Math.Pow(10, device.DecimalDigit)).ToString());
+                                    redisDbEx.UpdateHashValue($"H{device.Key}", "WriteValue", Math.Round(model.WriteControlAddress.VibrateOFF * Math.Pow(10, device.DecimalDigit)).ToString());
                                     redisDbEx.UpdateStringValue(device.Key, times.ToString(), 90, 13);
                                     redisDbEx.UpdateStringValue(device.Key, "1", 2, 1);
                                     break;
                                 case "InchON":
                                     if (model.ReadControlAddress.InchON == model.WriteControlAddress.InchON) break;
-                                    redisDbEx.UpdateHashValue($"H{device.Key}", "WriteValue", Math.Floor(model.WriteControlAddress.InchON * Math.Pow(10, device.DecimalDigit)).ToString());
+                                    redisDbEx.UpdateHashValue($"H{device.Key}", "WriteValue", Math.Round(model.WriteControlAddress.InchON * Math.Pow(10, device.DecimalDigit)).ToString());
                                     redisDbEx.UpdateStringValue(device.Key, times.ToString(), 90, 13);
                                     redisDbEx.UpdateStringValue(device.Key, "1", 2, 1);
                                     break;
                                 case "InchOFF":
 
                                     if (model.ReadControlAddress.InchOFF == model.WriteControlAddress.InchOFF) break;
-                                    redisDbEx.UpdateHashValue($"H{device.Key}", "WriteValue", Math.Floor(model.WriteControlAddress.InchOFF * Math.Pow(10, device.DecimalDigit)).ToString());
+                                    redisDbEx.UpdateHashValue($"H{device.Key}", "WriteValue", Math.Round(model.WriteControlAddress.InchOFF * Math.Pow(10, device.DecimalDigit)).ToString());
                                     redisDbEx.UpdateStringValue(device.Key, times.ToString(), 90, 13);
                                     redisDbEx.UpdateStringValue(device.Key, "1", 2, 1);
                                     break;
@@ -453,13 +450,13 @@ namespace ControllerLib.Business.Component
                                     // The device named FrequencyInchRunON maps to the FrequencyON
                                     // property, not to a property of the same name.
                                     if (model.ReadControlAddress.FrequencyON == model.WriteControlAddress.FrequencyON) break;
-                                    redisDbEx.UpdateHashValue($"H{device.Key}", "WriteValue", Math.Floor(model.WriteControlAddress.FrequencyON * Math.Pow(10, device.DecimalDigit)).ToString());
+                                    redisDbEx.UpdateHashValue($"H{device.Key}", "WriteValue", Math.Round(model.WriteControlAddress.FrequencyON * Math.Pow(10, device.DecimalDigit)).ToString());
                                     redisDbEx.UpdateStringValue(device.Key, times.ToString(), 90, 13);
                                     redisDbEx.UpdateStringValue(device.Key, "1", 2, 1);
                                     break;
                                 case "FrequencyInchRunOFF":
                                     if (model.ReadControlAddress.FrequencyOFF == model.WriteControlAddress.FrequencyOFF) break;
-                                    redisDbEx.UpdateHashValue($"H{device.Key}", "WriteValue", Math.Floor(model.WriteControlAddress.FrequencyOFF * Math.Pow(10, device.DecimalDigit)).ToString());
+                                    redisDbEx.UpdateHashValue($"H{device.Key}", "WriteValue", Math.Round(model.WriteControlAddress.FrequencyOFF * Math.Pow(10, device.DecimalDigit)).ToString());
                                     redisDbEx.UpdateStringValue(device.Key, times.ToString(), 90, 13);
                                     redisDbEx.UpdateStringValue(device.Key, "1", 2, 1);
                                     break;
@@ -585,9 +582,8 @@ namespace ControllerLib.Business.Component
         {
             try
             {
-                // This block is guarded by TankControls, not GPCAlarms, so the alarm light is
-                // written only once tank controls exist.
-                if (TankControls != null)
+                // Only a line with a PC alarm group (Alarm, Num 2) has the light.
+                if (GPCAlarms != null)
                 {
                     //Updata
                     TimeSpan ts = DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0);

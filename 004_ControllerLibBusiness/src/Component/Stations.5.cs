@@ -148,7 +148,7 @@ namespace ControllerLib.Business.Component
 		{
 			try
 			{
-				if (TankControls != null)
+				if (GPCAlarms != null)
 				{
 					double num = (DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalMilliseconds;
 					
