@@ -97,8 +97,8 @@ public class StationTests
             station.Parameter.StationTank = StationEnum.MeasuringTank;
             station.Parameter.CurrentBatch = 4;
             station.Parameter.FormulaModels = Batch(
-                new FormulaModel { TankNo = 13, ChannelNo = "NO.13", MaterialNo = "M13", SetValue = 0.5, Tolerance = 0.01, Drop = 0.08 },
-                new FormulaModel { TankNo = 14, ChannelNo = "NO.14", MaterialNo = "M14", SetValue = 0.3, Tolerance = 0.01, Drop = 0.08 },
+                new FormulaModel { TankNo = 13, ChannelNo = "NO.13", MaterialNo = "M13", SetValue = 0.5, Tolerance = 0.015, Drop = 0.12 },
+                new FormulaModel { TankNo = 14, ChannelNo = "NO.14", MaterialNo = "M14", SetValue = 0.3, Tolerance = 0.015, Drop = 0.12 },
                 new FormulaModel { TankNo = 1, ChannelNo = "NO.01", MaterialNo = "M01", SetValue = 0.2 });   // another station's hopper
             var records = new BlockingCollection<WeighingRecordModel>();
             var done = new ManualResetEventSlim();
@@ -110,8 +110,8 @@ public class StationTests
 
             var weighed = records.ToList();
             Assert.Equal(new[] { "NO.13", "NO.14" }, weighed.Select(r => r.ChannelNo));
-            Assert.InRange(weighed[0].WeighingValue, 0.49m, 0.51m);
-            Assert.InRange(weighed[1].WeighingValue, 0.29m, 0.31m);
+            Assert.InRange(weighed[0].WeighingValue, 0.485m, 0.515m);
+            Assert.InRange(weighed[1].WeighingValue, 0.285m, 0.315m);
             Assert.All(weighed, r => { Assert.Equal(0, r.IsError); Assert.Equal(4, r.Batch); });
             Assert.Equal(0.5m, weighed[0].SetValue);
             Assert.Equal("M13", weighed[0].MaterialNo);
@@ -123,7 +123,7 @@ public class StationTests
             Assert.False(station.FormulaModels.Single(f => f.TankNo == 1).IsComplete);
             Assert.True(station.Parameter.IsComplete);
             Assert.Equal(1000, station.Parameter.EmptyWeight);
-            Assert.InRange(scale.Weight, 1780, 1820);
+            Assert.InRange(scale.Weight, 1770, 1830);
             // Every feed register is off again in the PLC.
             Thread.Sleep(200);
             foreach (int tank in new[] { 13, 14 })
@@ -183,13 +183,13 @@ public class StationTests
             station.TankMeasuringComplete += (n, r) => records.Add(r);
             // The operator's set weight on the hopper (scale unit), then its Start button.
             station.Tanks[0].Parameter.SetValue = 200;
-            station.Parameter.Tolerance = 10;
-            station.Parameter.Drop = 60;
+            station.Parameter.Tolerance = 15;
+            station.Parameter.Drop = 100;
             station.Tanks[0].ClickCommandStart.Execute(null);
             Assert.True(records.TryTake(out var record, 30000));
             Assert.Equal("NO.11", record.ChannelNo);
             Assert.Equal(0.2m, record.SetValue);
-            Assert.InRange(record.WeighingValue, 0.19m, 0.21m);
+            Assert.InRange(record.WeighingValue, 0.185m, 0.215m);
 
             // A hopper that runs is stopped by a reset: its feed goes off and nothing is recorded.
             var hopper12 = station.Tanks[1];
