@@ -4,7 +4,6 @@ using ControllerLib.Business.Model.CommonEnum;
 using ControllerModel;
 using Common;
 using ControllerDAL;
-using NetRsDevice;
 using RedisService.DeviceItem;
 using RedisService.Redis;
 using System;
@@ -149,7 +148,7 @@ namespace ControllerLib.Business.Component
 		{
 			try
 			{
-				if (TankControls != null)
+				if (GPCAlarms != null)
 				{
 					double num = (DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalMilliseconds;
 					
