@@ -192,10 +192,65 @@ namespace SqlServerStandIn
             var v = Prepared().ExecuteScalar();
             return v is long l && l >= int.MinValue && l <= int.MaxValue ? (object)(int)l : v;
         }
-        protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) { return Prepared().ExecuteReader(behavior); }
+        protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) { return new StandInDataReader(Prepared().ExecuteReader(behavior)); }
         public override void Cancel() { inner.Cancel(); }
         public override void Prepare() { }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) inner.Dispose();
+            base.Dispose(disposing);
+        }
+    }
+
+    /// <summary>
+    /// SQLite's reader, with its 64-bit integers answered as int: SQL Server's identity columns,
+    /// integer literals and counts are int, and the schema declares no bigint.
+    /// </summary>
+    public sealed class StandInDataReader : DbDataReader
+    {
+        private readonly SqliteDataReader inner;
+        internal StandInDataReader(SqliteDataReader inner) { this.inner = inner; }
+
+        public override Type GetFieldType(int i) { var t = inner.GetFieldType(i); return t == typeof(long) ? typeof(int) : t; }
+        public override object GetValue(int i) { var v = inner.GetValue(i); return v is long l ? (object)checked((int)l) : v; }
+        public override int GetValues(object[] values)
+        {
+            int n = Math.Min(values.Length, FieldCount);
+            for (int i = 0; i < n; i++) values[i] = GetValue(i);
+            return n;
+        }
+        public override object this[int i] { get { return GetValue(i); } }
+        public override object this[string name] { get { return GetValue(GetOrdinal(name)); } }
+        public override int GetInt32(int i) { return Convert.ToInt32(inner.GetValue(i)); }
+
+        public override int Depth { get { return inner.Depth; } }
+        public override int FieldCount { get { return inner.FieldCount; } }
+        public override bool HasRows { get { return inner.HasRows; } }
+        public override bool IsClosed { get { return inner.IsClosed; } }
+        public override int RecordsAffected { get { return inner.RecordsAffected; } }
+        public override void Close() { inner.Close(); }
+        public override DataTable GetSchemaTable() { return inner.GetSchemaTable(); }
+        public override bool NextResult() { return inner.NextResult(); }
+        public override bool Read() { return inner.Read(); }
+        public override bool GetBoolean(int i) { return inner.GetBoolean(i); }
+        public override byte GetByte(int i) { return inner.GetByte(i); }
+        public override long GetBytes(int i, long offset, byte[] buffer, int bufferOffset, int length) { return inner.GetBytes(i, offset, buffer, bufferOffset, length); }
+        public override char GetChar(int i) { return inner.GetChar(i); }
+        public override long GetChars(int i, long offset, char[] buffer, int bufferOffset, int length) { return inner.GetChars(i, offset, buffer, bufferOffset, length); }
+        public override string GetDataTypeName(int i) { return inner.GetDataTypeName(i); }
+        public override DateTime GetDateTime(int i) { return inner.GetDateTime(i); }
+        public override decimal GetDecimal(int i) { return inner.GetDecimal(i); }
+        public override double GetDouble(int i) { return inner.GetDouble(i); }
+        public override System.Collections.IEnumerator GetEnumerator() { return new DbEnumerator(this); }
+        public override float GetFloat(int i) { return inner.GetFloat(i); }
+        public override Guid GetGuid(int i) { return inner.GetGuid(i); }
+        public override short GetInt16(int i) { return inner.GetInt16(i); }
+        public override long GetInt64(int i) { return inner.GetInt64(i); }
+        public override string GetName(int i) { return inner.GetName(i); }
+        public override int GetOrdinal(string name) { return inner.GetOrdinal(name); }
+        public override string GetString(int i) { return inner.GetString(i); }
+        public override bool IsDBNull(int i) { return inner.IsDBNull(i); }
         protected override void Dispose(bool disposing)
         {
             if (disposing) inner.Dispose();

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Windows.Forms;
 using FormSystem.BLL;
 using FormSystem.Common;
-using FilesOperation;
+using RedisService;
 using System.Data;
 using System.ComponentModel.Composition;
 using System.Configuration;
@@ -16,7 +16,7 @@ namespace FormSystem.Forms
 {
     [Export(typeof(ComponentParts.IFormManageCompose))]
     [System.ComponentModel.Composition.ExportMetadata("name", "M013")]
-    public partial class frm_Rpt_WeighingRecord : FrmTemp
+    public partial class frm_Rpt_WeighingRecord : FrmTemp.FrmTemp
     {
         private String[] SelectColumn;
         private DataSet dsRpt = new DataSet();
