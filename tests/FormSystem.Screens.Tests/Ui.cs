@@ -19,6 +19,10 @@ static class Ui
     static Ui()
     {
         System.IO.File.Delete("formsystem-screens.sqlite");
+        // xunit's test domain on Mono has no trailing separator on its base directory, which the
+        // program's own domain has; the base form builds its file paths on it.
+        var setup = (AppDomainSetup)typeof(AppDomain).GetProperty("SetupInformationNoCopy", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(AppDomain.CurrentDomain);
+        if (!setup.ApplicationBase.EndsWith("/")) setup.ApplicationBase += "/";
         // The stand-in compares dates as text: dates the SQL writes in the culture's format are ISO here.
         var iso = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
         iso.DateTimeFormat.ShortDatePattern = "yyyy-MM-dd";

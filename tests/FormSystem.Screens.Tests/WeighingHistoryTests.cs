@@ -44,6 +44,10 @@ public class WeighingHistoryTests
         Ui.Exec("insert into t_BAS_Shifts([Guid],ShiftNo,IsEffect,MachineID) values('wh-g','WH',1,0)");
         Ui.Exec("insert into t_BAS_ShiftsEntry(ShiftGuid,ShiftName,StartTime,EndTime,StartTimeMinutes,EndTimeMinutes) values('wh-g','Night','20:00','08:00',1200,1920)");
 
+        // The host's language, and a word of it for a label the form-word mapping names.
+        var glossary = new RedisService.Redis.RedisServer("", "127.0.0.1", 6379).GetDataBase(15).RedisDatabase;
+        glossary.KeyDelete("xx-M013");
+        glossary.HashSet("xx-M013", "W-M013-1", "Order");
         var systemConfig = new Dictionary<string, string> { { "Language", "xx-M013" } };
         var form = (frm_Rpt_WeighingRecord)FromPlugInFolder("M013", systemConfig);
         Assert.Same(systemConfig, form.systemConfig);
@@ -51,7 +55,8 @@ public class WeighingHistoryTests
         var boxes = Ui.Run(form.Show);
         Assert.Contains("near \"EXEC\"", Assert.Single(boxes));
         Assert.Equal(0, Ui.Find<DataGridView>(form, "dgvWeighing").Rows.Count);
-        Assert.Equal("xx-M013", form.FrmLanguage);   // the host's language
+        Assert.Equal("Order", Ui.Find<Label>(form, "label1").Text);   // in the host's language
+        glossary.KeyDelete("xx-M013");
 
         var range = Ui.Find<ComboBox>(form, "cbDateRange");
         var from = Ui.Find<DateTimePicker>(form, "dtpFrom");
