@@ -55,7 +55,10 @@ public class PrintTests
         Assert.Equal("76x38", Ui.Find<ComboBox>(form, "cbPageSize").Text);
 
         List<Bitmap> pages = null;
-        Assert.Empty(Ui.Run<PrintPreviewDialog>(Ui.Find<Button>(form, "btnPreview").PerformClick, preview => pages = Pages(preview.Document)));
+        var boxes = Ui.Run<PrintPreviewDialog>(Ui.Find<Button>(form, "btnPreview").PerformClick, preview => pages = Pages(preview.Document));
+        // Mono's preview control prints the document itself once it paints; with no (CUPS) printer
+        // here it says so in a box of its own.
+        Assert.All(boxes, b => Assert.Equal("No printers are installed.", b));
         form.Close();
 
         var p = Assert.Single(pages);

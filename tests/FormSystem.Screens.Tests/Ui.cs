@@ -39,7 +39,7 @@ static class Ui
     }
 
     /// <summary>
-    /// Runs action, then lets the screen work a moment; each message box that opens meanwhile is
+    /// Runs action, then lets the screen work; each message box that opens meanwhile is
     /// read and closed with OK, and a dialog of type T is handed to inspect, then closed.
     /// Answers the boxes' texts in order.
     /// </summary>
@@ -67,7 +67,14 @@ static class Ui
         try
         {
             action();
-            for (int i = 0; i < 20; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
+            // Until half a second passes with no box, ten seconds at most.
+            DateTime start = DateTime.Now, quiet = start;
+            for (int seen = 0; DateTime.Now - quiet < TimeSpan.FromMilliseconds(500) && DateTime.Now - start < TimeSpan.FromSeconds(10); )
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+                if (texts.Count != seen) { seen = texts.Count; quiet = DateTime.Now; }
+            }
         }
         finally { timer.Dispose(); }
         return texts;
