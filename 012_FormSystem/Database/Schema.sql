@@ -761,3 +761,40 @@ INSERT INTO t_SYS_User (UserNo, UserName, UserNickName, Password, UserGroupNo, I
 GO
 INSERT INTO t_SYS_UserGroupMapping (UserName, UserGroupNo) VALUES ('sysowner', 'sa')
 GO
+
+-- Seed: the default group, whose rights are those of a station nobody is logged in to, and the menu
+-- rights of the menus in 014's XML\Menu.xml, as the init screen (frm_Init) makes them: 'sa' holds
+-- every menu, every group the menus marked AllRoleDefaultHave in XML\MenuAuth.xml.
+INSERT INTO t_SYS_UserGroup (UserGroupNo, UserGroupName, UserGroupNameText, IsValid, IsDefault) VALUES ('default', 'default', N'默认', 1, 1)
+GO
+INSERT INTO t_SYS_UserGroupAuthority (UserGroupNo, MenuNo, AuthType) VALUES
+    ('sa', 'M001', 0),
+    ('sa', 'M002', 0),
+    ('sa', 'M003', 0),
+    ('sa', 'M004', 0),
+    ('sa', 'M005', 0),
+    ('sa', 'M006', 0),
+    ('sa', 'M007', 0),
+    ('sa', 'M008', 0),
+    ('sa', 'M010', 0),
+    ('sa', 'M013', 0),
+    ('sa', 'M030', 0),
+    ('sa', 'M031', 0),
+    ('sa', 'M032', 0),
+    ('sa', 'M033', 0),
+    ('sa', 'M034', 0),
+    ('sa', 'M035', 0),
+    ('sa', 'M036', 0),
+    ('sa', 'M037', 0),
+    ('sa', 'M038', 0),
+    ('sa', 'M039', 0),
+    ('sa', 'M040', 0),
+    ('default', 'M001', 0),
+    ('default', 'M002', 0),
+    ('default', 'M003', 0),
+    ('default', 'M004', 0),
+    ('default', 'M005', 0),
+    ('default', 'M006', 0),
+    ('default', 'M007', 0),
+    ('default', 'M008', 0)
+GO

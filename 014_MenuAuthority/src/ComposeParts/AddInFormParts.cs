@@ -6,7 +6,7 @@ using System.ComponentModel.Composition.Primitives;
 using System;
 using System.IO;
 using ComponentParts;
-using FilesOperation;
+using RedisService;
 using ComponentParts.IComposeEvent;
 
 namespace MenuAuthority.ComposeParts

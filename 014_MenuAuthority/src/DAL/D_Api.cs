@@ -7,7 +7,7 @@ using System.Data;
 using System.Windows;
 using System.Windows.Controls;
 //
-using FilesOperation;
+using RedisService;
 using FormSystem.dbHelper;
 using MenuAuthority.Common;
 using System.ComponentModel.Composition;

@@ -8,7 +8,7 @@ using MenuAuthority.Common;
 using MenuAuthority.Model;
 using System.Data.SqlTypes;
 using MenuAuthority.BLL;
-using FilesOperation;
+using RedisService;
 
 namespace MenuAuthority.FormsStyle2
 {

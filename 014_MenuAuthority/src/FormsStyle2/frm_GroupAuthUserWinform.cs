@@ -3,6 +3,7 @@ using System.Data;
 using System.Windows.Forms;
 using MenuAuthority.BLL;
 using System.Linq;
+using FilesOperation = RedisService;
 
 namespace MenuAuthority.FormsStyle2
 {

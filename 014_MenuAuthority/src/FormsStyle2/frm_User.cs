@@ -1,4 +1,4 @@
-using FilesOperation;
+using RedisService;
 using MenuAuthority.BLL;
 using MenuAuthority.Common;
 using MenuAuthority.Model;

@@ -6,7 +6,7 @@ using System.Drawing;
 using MenuAuthority.BLL;
 using MenuAuthority.Common;
 using MenuAuthority.Model;
-using FilesOperation;
+using RedisService;
 
 #pragma warning disable CS0618
 

@@ -1,4 +1,4 @@
-using FilesOperation;
+using RedisService;
 using MenuAuthority.BLL;
 using MenuAuthority.Model;
 using System;

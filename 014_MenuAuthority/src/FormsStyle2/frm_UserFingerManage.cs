@@ -1,0 +1,6 @@
+namespace MenuAuthority.FormsStyle2
+{
+    public partial class frm_UserFingerManage : frm_template
+    {
+    }
+}
