@@ -14,7 +14,7 @@ using MenuAuthority.DAL;
 static class Ui
 {
     public static readonly List<string> Messages = new List<string>();
-    /// <summary>How message boxes are answered (the first button when the box has no such button).</summary>
+    /// <summary>How message boxes are answered: the button of that name, else the first.</summary>
     public static DialogResult Answer = DialogResult.Yes;
     static readonly List<KeyValuePair<Type, Action<Form>>> waiting = new List<KeyValuePair<Type, Action<Form>>>();
     static readonly HashSet<Form> handled = new HashSet<Form>();
@@ -42,7 +42,7 @@ static class Ui
                     handled.Add(f);
                     Messages.Add((string)box.GetValue(f));
                     var buttons = (Button[])f.GetType().GetField("buttons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f);
-                    var button = buttons.FirstOrDefault(b => b != null && b.DialogResult == Answer) ?? buttons[0];
+                    var button = buttons.FirstOrDefault(b => b != null && b.Text == Answer.ToString()) ?? buttons[0];
                     f.BeginInvoke(new Action(button.PerformClick));
                     continue;
                 }
@@ -69,6 +69,21 @@ static class Ui
     {
         return (T)form.Controls.Find(name, true)[0];
     }
+
+    /// <summary>Selects the grid's row whose cell in this column holds the value, as a click on it does.</summary>
+    public static void Select(DataGridView grid, string column, string value)
+    {
+        grid.ClearSelection();
+        var row = grid.Rows.Cast<DataGridViewRow>().First(r => r.Cells[column].Value.ToString() == value);
+        grid.CurrentCell = row.Cells[column];
+        row.Selected = true;
+    }
+
+    /// <summary>Clicks the item of the grid's context menu.</summary>
+    public static void Menu(DataGridView grid, string item)
+    {
+        grid.ContextMenuStrip.Items[item].PerformClick();
+    }
 }
 
 /// <summary>The station the tests share: a new database each run, the menu tables loaded, nobody logged in.</summary>
@@ -91,8 +106,24 @@ static class Station
     {
         MenuAuthority.Common.Veltevex.UserName = MenuAuthority.Common.Veltevex.UserNo = MenuAuthority.Common.Veltevex.UserGroupNo = "";
         new D_Common();
+        // As on a program's UI thread: work finished in the background comes back to this thread.
+        System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
         Ui.Messages.Clear();
         Ui.Answer = DialogResult.Yes;
+    }
+
+    /// <summary>Runs the action and puts the menu rights files back as they were.</summary>
+    public static void KeepingXml(Action action)
+    {
+        var files = new[] { MenuAuthority.Common.Veltevex.xmlFilePathAuthority, MenuAuthority.Common.Veltevex.xmlFilePathMenuAuth };
+        var kept = files.Select(System.IO.File.ReadAllBytes).ToArray();
+        try { action(); }
+        finally
+        {
+            for (int i = 0; i < files.Length; i++) System.IO.File.WriteAllBytes(files[i], kept[i]);
+            MenuAuthority.Common.Veltevex.IsAppStarted = false;
+            new D_Common();
+        }
     }
 
     public static void Exec(string sql, params object[] values) { Db.ExecuteNonQuery(sql, values); }

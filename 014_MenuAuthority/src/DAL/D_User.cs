@@ -144,12 +144,14 @@ and t1.MenuNo='{1}'
     [UserGroupNo]
       ,[MenuNo]
       ,[AuthNo]
+      ,[ParentAuthNo]
       ,[Notes]
       ,[CreateTime]
       ,[AuthType] ) select 
     '{0}'
       ,[MenuNo]
       ,[AuthNo]
+      ,[ParentAuthNo]
       ,[Notes]
       ,getdate()
       ,[AuthType]

@@ -193,9 +193,9 @@ namespace MenuAuthority.FormsStyle2
             try
             {
                 //默认未启用的菜单
-                if (e.Node.ImageKey=="0")
+                if (e.Node.ImageKey=="0" && !e.Node.Checked)
                 {               
-                    // A default-disabled menu always sends mode 1, whatever its current tick. The
+                    // Ticking a default-disabled menu sends mode 1; clearing it goes on below. The
                     // whole tree is rebuilt, so the tick shown comes from the reloaded rights.
                     new  B_Management().UpdateGroupMenu(cbRoles.SelectedValue.ToString(), e.Node.Tag.ToString(), 1);
                     // Rebuilding reselects this menu, and that selection raises AfterSelect, which

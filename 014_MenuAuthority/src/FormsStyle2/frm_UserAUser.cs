@@ -63,6 +63,7 @@ namespace MenuAuthority.FormsStyle2 {
             try
             {
                 String userno = this.txtUserNo.Text.Trim(); // 编号，目前已设置为自动生成数字，无需人为输入
+                if (_UserMdl == null && String.IsNullOrEmpty(userno)) userno = NextUserNo();
                 String username = this.txtUserName.Text.Trim();
                 String pw = this.txtPassword.Text.Trim();
                 String nickname = this.txtUserNickName.Text.Trim();
@@ -139,6 +140,17 @@ namespace MenuAuthority.FormsStyle2 {
             {
                 MessageBox.Show(ex.ToString());
             }
+        }
+
+        /// <summary>The number of a new user: one more than the highest numeric user number.</summary>
+        private String NextUserNo()
+        {
+            int max = 0, no;
+            foreach (DataRow row in bu.GetUser("").Rows)
+            {
+                if (int.TryParse(row["UserNo"].ToString(), out no) && no > max) max = no;
+            }
+            return (max + 1).ToString();
         }
 
         #endregion 窗口事件

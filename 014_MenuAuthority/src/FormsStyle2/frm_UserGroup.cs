@@ -207,12 +207,16 @@ namespace MenuAuthority.FormsStyle2
                 {
                     return;
                 }
-                // A DBNull cell becomes an empty string through ToString.
+                // A DBNull cell becomes an empty string through ToString. The name and the valid
+                // flag have no column; they come from the group's row, so that saving keeps them.
+                DataRowView group = (DataRowView)dgvGroup.SelectedRows[0].DataBoundItem;
                 frm_UserAGroup frmAG = new frm_UserAGroup(new UserGroupModel
                 {
                     GroupNo = dgvGroup.SelectedRows[0].Cells["UserGroupNo"].Value.ToString(),
+                    GroupName = group["UserGroupName"].ToString(),
                     GroupNameText = dgvGroup.SelectedRows[0].Cells["UserGroupNameText"].Value.ToString(),
-                    Notes = dgvGroup.SelectedRows[0].Cells["Notes"].Value.ToString()
+                    Notes = dgvGroup.SelectedRows[0].Cells["Notes"].Value.ToString(),
+                    IsValid = Convert.ToBoolean(group["IsValid"]) ? 1 : 0
                 });
                 frmAG.AddComplete += new frm_UserAGroup.DelegAddComplete(_AddComplete);
                 frmAG.ShowDialog();
