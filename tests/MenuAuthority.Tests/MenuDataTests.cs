@@ -11,23 +11,6 @@ using MenuAuthority.Common;
 using MenuAuthority.DAL;
 using Xunit;
 
-/// <summary>A plug-in screen as the menu's folders hold them, exported by this assembly (copied as an exe).</summary>
-[Export(typeof(IFormManageCompose))]
-[ExportMetadata("name", "MT01")]
-public class PluginForm : IFormManageCompose
-{
-    public readonly object[] Imported;
-
-    [ImportingConstructor]
-    public PluginForm([Import("SystemConfig")] Dictionary<string, string> systemConfig,
-        [Import("LoginUser")] Dictionary<string, string> loginUser,
-        [Import("Languages")] Dictionary<string, Hashtable> languages,
-        [Import("GetExpiryDateDog")] ActionReturnEventArgs getExpiryDateDog)
-    {
-        Imported = new object[] { systemConfig, loginUser, languages, getExpiryDateDog };
-    }
-}
-
 /// <summary>The menu tables, the rights read from them and the DB, and the plug-in loader.</summary>
 public class MenuDataTests
 {
@@ -87,18 +70,25 @@ public class MenuDataTests
     }
 
     [Fact]
-    public void Plugin_screens_load_from_the_menu_path_with_the_values_they_import()
+    public void The_weighing_history_M013_loads_from_its_menu_folder_with_the_values_it_imports()
     {
-        string dir = AppDomain.CurrentDomain.BaseDirectory + "MT-plugins";
+        // The folders GenerateMenu hands the loader: the distinct MenuPath values of the menu;
+        // M013's exe (FormSystem.exe, built beside this test) is placed in its own as the host ships it.
+        var paths = Veltevex.dtMenu.Rows.Cast<System.Data.DataRow>().Select(r => r["MenuPath"].ToString()).Where(p => p.Trim() != "").Distinct().ToArray();
+        string m013 = Veltevex.dtMenu.Select("MenuNo='M013'")[0]["MenuPath"].ToString();
+        string dir = AppDomain.CurrentDomain.BaseDirectory + m013;
         Directory.CreateDirectory(dir);
-        File.Copy(new Uri(typeof(PluginForm).Assembly.CodeBase).LocalPath, Path.Combine(dir, "MenuAuthority.Tests.exe"), true);
+        File.Copy(AppDomain.CurrentDomain.BaseDirectory + "FormSystem.exe", Path.Combine(dir, "FormSystem.exe"), true);
         var api = new D_Api { getExpiryDateDog = () => null };
 
-        var parts = new AddInFormParts(new[] { "MT-plugins", "MT-no-such-folder" }, api.systemConfig, api.loginUser, api.languageDic, api.getExpiryDateDog);
+        var parts = new AddInFormParts(paths.Concat(new[] { "MT-no-such-folder" }).ToArray(), api.systemConfig, api.loginUser, api.languageDic, api.getExpiryDateDog);
 
-        var part = Assert.Single(parts.ext_FormPartLists);
-        Assert.Equal("MT01", part.Metadata["name"]);
-        using (var form = (PluginForm)part.CreateExport().Value)
-            Assert.Equal(new object[] { api.systemConfig, api.loginUser, api.languageDic, api.getExpiryDateDog }, form.Imported);
+        var part = Assert.Single(parts.ext_FormPartLists, p => (string)p.Metadata["name"] == "M013");
+        using (var form = part.CreateExport().Value)
+        {
+            Assert.Equal("FormSystem.Forms.frm_Rpt_WeighingRecord", form.GetType().FullName);
+            foreach (var imported in new[] { "systemConfig", "loginUser", "languageDic" })
+                Assert.Same(api.GetType().GetField(imported).GetValue(api), form.GetType().GetField(imported).GetValue(form));
+        }
     }
 }
