@@ -2,12 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Windows.Forms;
-using Formulas.Model;
-using Formulas.BLL;
-using Formulas.BLL.Forms;
+using FormSystem.Model;
+using FormSystem.BLL;
 using FrmTemp;
-using FilesOperation;
-using Formulas.Common;
+using RedisService;
+using FormSystem.Common;
 
 namespace Formulas
 {

@@ -5,11 +5,10 @@ using System.Data;
 using System.Windows.Forms;
 using System.Linq;
 using StackExchange.Redis;
-using WorkOrders.Common;
-using WorkOrders.BLL;
-using WorkOrders.BLL.Forms;
-using WorkOrders.Model;
-using FilesOperation;
+using FormSystem.Common;
+using FormSystem.BLL;
+using FormSystem.Model;
+using RedisService;
 using FrmTemp;
 
 namespace WorkOrders
@@ -46,7 +45,7 @@ namespace WorkOrders
                 Speed2.Visible = false;
                 Speed3.Visible = false;
                 Inching.Visible = false;
-                if (Common.Veltevex.Drop)
+                if (Veltevex.Drop)
                     DropDiff.Visible = true;
                 else
                     DropDiff.Visible = false;
@@ -162,6 +161,7 @@ namespace WorkOrders
                 {
                     string msg = Veltevex.GetWordByCode("W0115", "工单已完工,无法修改目标批次");
                     MessageBox.Show(msg);
+                    return;
                 }
                 else if (flag == 2)//修改时已开始生产后允许修改目标批次
                 {//当前工单正在执行中时修改
@@ -232,8 +232,6 @@ namespace WorkOrders
                         txtTargetBatchNum.SelectAll();
                         return;
                     }
-                    //修改生产批次数
-                    bb.UpdateWorkOrder(wom);
                     if (Veltevex.MESExist)
                     {
                         if (Veltevex.ScaleNum > 0)
@@ -286,6 +284,8 @@ namespace WorkOrders
                         reldata.Add("修改完工批次结束,完工批次:" + Wom.FinishBatchNum.ToString() + "->" + wom.FinishBatchNum);
                         Log.GetIns().WriteReadmeLog(reldata, Log.LogType.DEBUG, "UpdateBatch");
                     }
+                    //修改生产批次数 (after the finished-batch checks, which may refuse the change)
+                    bb.UpdateWorkOrder(wom);
                     // An audit failure is only logged. The order is already saved, and the dialog
                     // still closes with OK.
                     try

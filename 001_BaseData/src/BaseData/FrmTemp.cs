@@ -1,4 +1,4 @@
-using BaseData.Common;
+using FormSystem.Common;
 using ComponentParts;
 using System;
 using System.Configuration;

@@ -9,7 +9,7 @@ namespace BaseData
         /// One model instance is reused for every save. Each save reassigns the fields below before
         /// the model is passed to the BLL.
         /// </summary>
-        private BaseData.Model.PartsModel pm = new Model.PartsModel();
+        private FormSystem.Model.PartsModel pm = new FormSystem.Model.PartsModel();
         public event PopEventArgs EndAddPart;
         public delegate void PopEventArgs();
 
@@ -17,7 +17,7 @@ namespace BaseData
         {
             InitializeComponent();
             base.FrmLanguage = language;
-            Common.Veltevex.Language = language;
+            FormSystem.Common.Veltevex.Language = language;
         }
 
         /// <summary>
@@ -35,16 +35,16 @@ namespace BaseData
 
                 if (string.IsNullOrWhiteSpace(pm.PartNo))
                 {
-                    string message = BaseData.Common.Veltevex.GetWordByCode("W0027");
+                    string message = FormSystem.Common.Veltevex.GetWordByCode("W0027");
                     // GetWordByCode returns null when no localized text is found, so the Chinese
                     // literal is the fallback. The same pattern repeats below.
                     MessageBox.Show((message == null) ? "物料编号不可为空" : message);
                     txtPartNo.Focus();
                     return;
                 }
-                else if (!new Common.Veltevex().isRegularWords(pm.PartNo))
+                else if (!new FormSystem.Common.Veltevex().isRegularWords(pm.PartNo))
                 {
-                    string message = BaseData.Common.Veltevex.GetWordByCode("W0821");
+                    string message = FormSystem.Common.Veltevex.GetWordByCode("W0821");
                     MessageBox.Show((message == null) ? "物料编号只能包含字母、数字、中线和下划线且必须以字母或数字开头" : message);
                     txtPartNo.SelectAll();
                     txtPartNo.Focus();
@@ -54,7 +54,7 @@ namespace BaseData
 
                 if (string.IsNullOrWhiteSpace(pm.PartName))
                 {
-                    string outMsg = BaseData.Common.Veltevex.GetWordByCode("W0028");
+                    string outMsg = FormSystem.Common.Veltevex.GetWordByCode("W0028");
                     MessageBox.Show((outMsg == null) ? "物料名称不可为空" : outMsg);
                     txtPartName.Focus();
                     return;
@@ -68,9 +68,9 @@ namespace BaseData
                 string UnitBarcodeWeight = this.txtUnitBarcodeWeight.Text.Trim();
                 if (!string.IsNullOrEmpty(UnitBarcodeWeight))
                 {
-                    if (!new Common.Veltevex().isFloat(UnitBarcodeWeight))
+                    if (!new FormSystem.Common.Veltevex().isFloat(UnitBarcodeWeight))
                     {
-                        string outMsg = BaseData.Common.Veltevex.GetWordByCode("W0023");
+                        string outMsg = FormSystem.Common.Veltevex.GetWordByCode("W0023");
                         MessageBox.Show((outMsg == null) ? "单位条码重量必须为数字格式" : outMsg);
                         txtUnitBarcodeWeight.Focus();
                         txtUnitBarcodeWeight.SelectAll();
@@ -89,9 +89,9 @@ namespace BaseData
                 string usefulLife = this.txtUsefulLife.Text.Trim();
                 if (!string.IsNullOrEmpty(usefulLife))
                 {
-                    if (!new Common.Veltevex().isPosNum(usefulLife))
+                    if (!new FormSystem.Common.Veltevex().isPosNum(usefulLife))
                     {
-                        string outMsg = BaseData.Common.Veltevex.GetWordByCode("W0025");
+                        string outMsg = FormSystem.Common.Veltevex.GetWordByCode("W0025");
                         MessageBox.Show((outMsg == null) ? "质保期必须为数字格式" : outMsg);
                         txtUsefulLife.Focus();
                         txtUsefulLife.SelectAll();
@@ -106,12 +106,12 @@ namespace BaseData
                     pm.UsefulLife = 0;
                 }
 
-                BaseData.BLL.B_MaterialAndBucket bll = new BaseData.BLL.B_MaterialAndBucket();
+                FormSystem.BLL.B_MaterialAndBucket bll = new FormSystem.BLL.B_MaterialAndBucket();
                 // The duplicate check runs only after every field passes, so nothing is written
                 // unless all checks succeed.
                 if (bll.isPartNoExisting(pm))
                 {
-                    string outMsg = BaseData.Common.Veltevex.GetWordByCode("W0026");
+                    string outMsg = FormSystem.Common.Veltevex.GetWordByCode("W0026");
                     MessageBox.Show((outMsg == null) ? "该物料编号已存在,无法重复增加!" : outMsg);
                     txtPartNo.Focus();
                     txtPartNo.SelectAll();

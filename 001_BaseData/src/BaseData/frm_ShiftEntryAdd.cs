@@ -7,10 +7,10 @@ namespace BaseData
 {
     public partial class frm_ShiftEntryAdd : FrmTemp
     {
-        private BaseData.BLL.B_Shifts bm = new BLL.B_Shifts();
-        private BaseData.BLL.B_Groups b_Groups = new BLL.B_Groups();
-        private BaseData.Model.ShiftsModel sm = new Model.ShiftsModel();
-        private BaseData.Model.ShiftsEntryModel sem = new Model.ShiftsEntryModel();
+        private FormSystem.BLL.B_Shifts bm = new FormSystem.BLL.B_Shifts();
+        private FormSystem.BLL.B_Groups b_Groups = new FormSystem.BLL.B_Groups();
+        private FormSystem.Model.ShiftsModel sm = new FormSystem.Model.ShiftsModel();
+        private FormSystem.Model.ShiftsEntryModel sem = new FormSystem.Model.ShiftsEntryModel();
 
         /// <summary>
         /// This table holds the shift's existing entries. The overlap, span and group checks read
@@ -21,12 +21,12 @@ namespace BaseData
         public event PopEventArgs EndAddShiftEntry;
         public delegate void PopEventArgs();
 
-        public frm_ShiftEntryAdd(BaseData.Model.ShiftsModel _sm, string language)
+        public frm_ShiftEntryAdd(FormSystem.Model.ShiftsModel _sm, string language)
         {
             InitializeComponent();
             this.sm = _sm;
             base.FrmLanguage = language;
-            Common.Veltevex.Language = language;
+            FormSystem.Common.Veltevex.Language = language;
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace BaseData
 
 
                 // A fresh model per save leaves the previously added object untouched.
-                sem = new Model.ShiftsEntryModel();
+                sem = new FormSystem.Model.ShiftsEntryModel();
                 sem.ShiftGuid = sm.GUID;
                 sem.ShiftName = txtShiftName.Text.Trim();
                 sem.StartTime = dtpStartTime.Text;
@@ -124,7 +124,7 @@ namespace BaseData
             {
                 if (string.IsNullOrWhiteSpace(txtShiftName.Text.Trim()))
                 {
-                    string tmpMessage = BaseData.Common.Veltevex.GetWordByCode("W0801") ?? "请输入{0}";
+                    string tmpMessage = FormSystem.Common.Veltevex.GetWordByCode("W0801") ?? "请输入{0}";
                     message = string.Format(tmpMessage, lblShiftName.Text);
                     txtShiftName.Focus();
                     txtShiftName.SelectAll();
@@ -132,7 +132,7 @@ namespace BaseData
                 }
                 else if (bm.isShiftNameExisting(sm.GUID, txtShiftName.Text.Trim()))
                 {
-                    string tmpMessage = BaseData.Common.Veltevex.GetWordByCode("W0802") ?? "该{0}已存在,无法重复增加!";
+                    string tmpMessage = FormSystem.Common.Veltevex.GetWordByCode("W0802") ?? "该{0}已存在,无法重复增加!";
                     message = string.Format(tmpMessage, lblShiftName.Text);
                     txtShiftName.Focus();
                     txtShiftName.SelectAll();
@@ -149,7 +149,7 @@ namespace BaseData
                 
                 if (cmbGroups.SelectedValue == null)
                 {
-                    string tmpMessage = BaseData.Common.Veltevex.GetWordByCode("W0801") ?? "请输入{0}";
+                    string tmpMessage = FormSystem.Common.Veltevex.GetWordByCode("W0801") ?? "请输入{0}";
                     message = string.Format(tmpMessage, lblGroups.Text);
                     cmbGroups.Focus();
                     return message;
@@ -159,7 +159,7 @@ namespace BaseData
                 EnumerableRowCollection<DataRow> dr_tmp = dtShiftEntry.AsEnumerable().Where(q => q.Field<string>("GroupNo").Equals(cmbGroups.SelectedValue.ToString()));
                 if (dr_tmp != null && dr_tmp.ToList().Count > 0)
                 {
-                    string tmpMessage = BaseData.Common.Veltevex.GetWordByCode("W0802") ?? "该{0}已存在,无法重复增加!";
+                    string tmpMessage = FormSystem.Common.Veltevex.GetWordByCode("W0802") ?? "该{0}已存在,无法重复增加!";
                     message = string.Format(tmpMessage, cmbGroups.SelectedValue.ToString());
                     cmbGroups.Focus();
                     return message;
@@ -214,7 +214,7 @@ namespace BaseData
                 // Zero-length or reversed ranges are rejected with the overlap message.
                 if (StartTimeMi >= EndTimeMi)
                 {
-                    message = BaseData.Common.Veltevex.GetWordByCode("W0923");
+                    message = FormSystem.Common.Veltevex.GetWordByCode("W0923");
                     return (message == null) ? "班次时间段有重复，请确认" : message;
                 }
 
@@ -234,7 +234,7 @@ namespace BaseData
 
                 if (dr_tmp != null && dr_tmp.ToList().Count > 0)
                 {
-                    message = BaseData.Common.Veltevex.GetWordByCode("W0923");
+                    message = FormSystem.Common.Veltevex.GetWordByCode("W0923");
 
                     return (message == null) ? "班次时间段有重复，请确认" : message;
                 }
@@ -247,7 +247,7 @@ namespace BaseData
                     var c = Convert.ToInt32(dtShiftEntrys.AsEnumerable().Min(a => a.Field<int>("StartTimeMinutes")));
                     if ((EndTimeM - Convert.ToInt32(c)) > 1440)
                     {
-                        message = BaseData.Common.Veltevex.GetWordByCode("W0923");
+                        message = FormSystem.Common.Veltevex.GetWordByCode("W0923");
 
                         return (message == null) ? "班次时间段已超出24小时" : message;
                     }

@@ -6,6 +6,8 @@ namespace FormSystem.Model
         public int id { get; set; }
         public string WorkOrderNo { get; set; }
         public string FormulaGUID { get; set; }
+        public string ProductNo { get; set; }
+        public int OrderBatchNum { get; set; }
         public int? TargetBatchNum { get; set; }
         public int FinishBatchNum { get; set; }
     }

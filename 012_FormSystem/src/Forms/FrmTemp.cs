@@ -2,13 +2,15 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using ComponentParts;
+using FormSystem.Common;
 
 namespace FrmTemp
 {
     /// <summary>
     /// The company base form of the menu's dialogs (012, 013, 016): the glossary translation and
     /// rights hiding of IFrmTemp, and the host's settings, user and glossary that a MEF part
-    /// imports.
+    /// imports. As 001's BaseData.FrmTemp, it hands its Redis handles to the settings class
+    /// Veltevex, whose word lookups and live data (db 14) the dialogs read.
     /// </summary>
     public class FrmTemp : IFrmTemp
     {
@@ -19,15 +21,25 @@ namespace FrmTemp
         /// <summary>The glossary: language, then word code to text.</summary>
         public Dictionary<string, Hashtable> languageDic = new Dictionary<string, Hashtable>();
 
+        public FrmTemp()
+        {
+            Veltevex.rdServer = rdServer;
+            Veltevex.rhdb14 = rhdb14;
+            Veltevex.rhdb15 = rhdb15;
+        }
+
         /// <summary>
-        /// Called first in the dialog's Load: the form follows the host's current language, which
-        /// the host keeps in systemConfig["Language"] (IFrmTemp otherwise reads the Language setting).
+        /// Called first in the dialog's Load: the form and Veltevex's words follow the host's current
+        /// language, which the host keeps in systemConfig["Language"] (IFrmTemp otherwise reads the
+        /// Language setting); the operator the dialogs log is the host's signed-in user.
         /// </summary>
         public void fromInitialize()
         {
-            string language;
+            string language, user;
             if (systemConfig != null && systemConfig.TryGetValue("Language", out language) && !string.IsNullOrEmpty(language))
-                FrmLanguage = language;
+                FrmLanguage = Veltevex.Language = language;
+            if (loginUser != null && loginUser.TryGetValue("UserName", out user) && !string.IsNullOrEmpty(user))
+                Veltevex.UserName = user;
         }
     }
 
