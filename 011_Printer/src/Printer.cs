@@ -1,8 +1,10 @@
 using ComponentParts;
-using FilesOperation;
-using Printer.BLL;
+using ControllerModel;
+using FormSystem.BLL;
+using FormSystem.Common;
 using Printer.Common;
-using RedisOperation;
+using RedisService;
+using RedisService.Redis;
 using StackExchange.Redis;
 using System;
 using System.Collections;
@@ -250,7 +252,7 @@ namespace Printer
                                     barcode.Text = printerModel.WorkOrderNo;
                                     break;
                                 case "Batch":
-                                    barcode.Text = printerModel.Batch.ToString();
+                                    barcode.Text = printerModel.CurrentBatch.ToString();
                                     break;
                                 case "FormulaCode":
                                     barcode.Text = printerModel.FormulaNo;
@@ -333,13 +335,13 @@ namespace Printer
                         PrintWord word = printErrorBarcode.printWords.Where(name => name.Key == "WorkCommand").FirstOrDefault();
                         if (word != null)
                         {
-                            string text = word.Text;
+                            string text = GetWordByCode(word.Text);
                             word.Content = text + printerModel.WorkOrderNo;
                         }
                         word = printErrorBarcode.printWords.Where(name => name.Key == "Batch").FirstOrDefault();
                         if (word != null)
                         {
-                            string text = word.Text;
+                            string text = GetWordByCode(word.Text);
                             word.Content = text + printerModel.CurrentBatch;
                         }
                         word = printErrorBarcode.printWords.Where(name => name.Key == "RowError").FirstOrDefault();

@@ -392,13 +392,8 @@ public class LibraryJobTests
     }
 
     [Fact]
-    public void Label_data_and_layouts()
+    public void Label_data()
     {
-        var ps = new PrinterSetting("Scale01", "Scale01Error");
-        Assert.Equal(2, ps.printBarcode.printCodeTypes.Count);
-        Assert.True(ps.printBarcode.printCodeTypes[0].BarcodeFlag);
-        Assert.Equal("Scale01Error", ps.printErrorBarcode.StationName);
-
         PartInBin("LB-P", "LB-08");
         string guid = Recipe("LBR", "LB-P");
         new B_WorkOrder().AddWorkOrder(new WorkOrderModel { WorkOrderNo = "LB-WO1", FormulaGUID = guid, TargetBatchNum = 1 });

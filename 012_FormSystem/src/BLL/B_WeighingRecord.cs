@@ -11,6 +11,11 @@ namespace FormSystem.BLL
         /// </summary>
         D_WeighingRecord d_WeighingRecord = new D_WeighingRecord();
 
+        public B_WeighingRecord() { }
+
+        /// <summary>On the database of connstring (a format string) filled with DBIP, as the DB helper's settings are.</summary>
+        public B_WeighingRecord(string connstring, string DBIP) { d_WeighingRecord = new D_WeighingRecord(string.Format(connstring, DBIP, 15)); }
+
         public DataTable GetPrint2DBarcode(string WorkOrderNo, int Batch)
         {
             try

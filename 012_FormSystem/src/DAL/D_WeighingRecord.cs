@@ -13,6 +13,13 @@ namespace FormSystem.DAL
      **/
     public class D_WeighingRecord
     {
+        readonly string connString;
+
+        public D_WeighingRecord() { }
+
+        /// <summary>On the database of this connection string; without one, on the DB helper's settings.</summary>
+        public D_WeighingRecord(string connString) { this.connString = connString; }
+
         /// <summary>
         /// Returns the product, customer work order and formula fields for one work order; the left
         /// join keeps the work order row even when no formula matches.
@@ -21,7 +28,7 @@ namespace FormSystem.DAL
         {
             try
             {
-                var db = new DB();
+                var db = connString == null ? new DB() : new DB(connString);
 
                 var sbWOData = new StringBuilder();
                 sbWOData.AppendLine(" select t1.ProductNo,CusWorkOrderNo,t2.FormulaCode,t2.FormulaName  ");

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using RedisService;
 using System.Linq;
 using System;
-using Printer;
+using FormSystem.Common;
 
-namespace FormSystem.Common
+namespace Printer.Common
 {
     /// <summary>
     /// Loads label layouts from XML\AutoFlowPrintSettings.xml under the assembly directory, then
