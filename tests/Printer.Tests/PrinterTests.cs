@@ -87,8 +87,8 @@ public class PrinterTests
     static long Mark() { return File.Exists("TSC") ? new FileInfo("TSC").Length : 0; }
 
     /// <summary>
-    /// The labels printed since the mark (each its calls, openport to closeport), once there are
-    /// at least count of them or 10 s have passed.
+    /// This run's labels printed since the mark (each its calls, openport to closeport), once there
+    /// are at least count of them or 10 s have passed.
     /// </summary>
     static List<List<string>> Labels(long mark, int count)
     {
@@ -106,7 +106,7 @@ public class PrinterTests
                         if (labels.Count > 0 && line != "") labels.Last().Add(line);
                     }
                 }
-            labels.RemoveAll(l => l.Last() != "closeport");
+            labels.RemoveAll(l => l.Last() != "closeport" || !l.Any(call => call.Contains(Run)));   // not another run's
             if (labels.Count >= count || DateTime.Now > until) return labels;
         }
     }
