@@ -10,6 +10,14 @@ namespace CommonControl
         Ready,
         Running,
         Pause,
-        Error
+        Error,
+
+        // What a click on ccSRun asks for: start (run), the manual window, pause and its end,
+        // the settings.
+        Start = Running,
+        运行 = Running,
+        ReturnToChar = Manual,
+        PauseCancel = 6,
+        Settings = 7
     }
 }

@@ -5,6 +5,7 @@ using RedisService.DeviceItem;
 using RedisService.Redis;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Linq;
 using System.Threading;
 using System.Windows;
@@ -51,7 +52,14 @@ namespace Controller
         }
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-
+            // The bench runs the engine on service "1" of DeviceService.xml with the program's
+            // settings, then lays out its stations.
+            GetXML();
+            var systemConfig = ConfigurationManager.AppSettings.AllKeys.ToDictionary(k => k, k => ConfigurationManager.AppSettings[k]);
+            WoBatchStation = new Stations(StationNumber, Each, PLCRedis, TIRedis, deviceServices.First(n => n.Name == "1"), systemConfig,
+                new Dictionary<string, string>(), RServer.GetDataBase(14), RServer.GetDataBase(15), new Dictionary<string, string>());
+            GridStationBody.DataContext = WoBatchStation;
+            InitLoadStations();
         }
         private List<DeviceService> deviceServices;
         private void WriteThread(object Value)

@@ -33,7 +33,7 @@ namespace Controller
     [TemplatePart(Name = "PATH_GridWoBatchsBody", Type = typeof(Grid))]
     [TemplatePart(Name = "PART_Run", Type = typeof(ccSRun))]
     [TemplatePart(Name = "PATH_Fun", Type = typeof(ccFuncButton))]
-    [TemplatePart(Name = "PART_ErrorButton", Type = typeof(Grid))]
+    [TemplatePart(Name = "PART_ErrorButton", Type = typeof(Image))]
     [TemplatePart(Name = "PATH_GridTankWorkBatch", Type = typeof(Grid))]
     [TemplatePart(Name = "PATH_GridTotalWoBatchsBody", Type = typeof(Grid))]
     public class ControllerDisplay : ComponentParts.ICustomCompose
