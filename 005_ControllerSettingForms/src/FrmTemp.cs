@@ -1,5 +1,5 @@
-using ControllerSetting.Common;
-using FilesOperation;
+using FormSystem.Common;
+using RedisService;
 using RedisService.DeviceItem;
 using RedisService.Redis;
 using System;
@@ -191,10 +191,12 @@ namespace ControllerSetting.Forms
                     //INT
                     case 7:
                         // The scaled value must fit Int16, e.g. "3.27" with DecimalDigit 2 gives
-                        // 327, which passes; "327.68" gives 32768, which is rejected.
+                        // 327, which passes; "327.68" gives 32768 and "-327.69" gives -32769,
+                        // which are rejected.
                         if (!Veltevex.IsNumer(lowerValue) ||
                             !Veltevex.IsDouble(lowerValue) ||
-                            Convert.ToDouble(lowerValue) * Math.Pow(10, d) > Int16.MaxValue)
+                            Convert.ToDouble(lowerValue) * Math.Pow(10, d) > Int16.MaxValue ||
+                            Convert.ToDouble(lowerValue) * Math.Pow(10, d) < Int16.MinValue)
                         {
                             return string.Format(errTips, item.Description);
                         }
@@ -202,7 +204,8 @@ namespace ControllerSetting.Forms
                     case 9:
                         if (!Veltevex.IsNumer(lowerValue) ||
                             !Veltevex.IsDouble(lowerValue) ||
-                            Convert.ToDouble(lowerValue) * Math.Pow(10, d) > Int32.MaxValue)
+                            Convert.ToDouble(lowerValue) * Math.Pow(10, d) > Int32.MaxValue ||
+                            Convert.ToDouble(lowerValue) * Math.Pow(10, d) < Int32.MinValue)
                         {
                             return string.Format(errTips, item.Description);
                         }

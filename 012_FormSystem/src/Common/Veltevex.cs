@@ -88,10 +88,14 @@ namespace FormSystem.Common
             }
         }
 
-        /// <summary>The word for code in the current language from the glossary (Redis db 15), else def.</summary>
+        /// <summary>
+        /// The word for code in the current language from the glossary (Redis db 15), else def;
+        /// without the Redis glossary, from the host's glossary languageDic (the settings forms, 005).
+        /// </summary>
         public static string GetWordByCode(string code, string def)
         {
-            if (rhdb15 == null || string.IsNullOrEmpty(code) || string.IsNullOrEmpty(Language)) return def;
+            if (string.IsNullOrEmpty(code) || string.IsNullOrEmpty(Language)) return def;
+            if (rhdb15 == null) return languageDic.TryGetValue(Language, out Hashtable words) && words?[code] is string w && w != "" ? w : def;
             var word = (string)rhdb15.RedisDatabase.HashGet(Language, code);
             return string.IsNullOrEmpty(word) ? def : word;
         }
