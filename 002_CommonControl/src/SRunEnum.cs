@@ -12,8 +12,8 @@ namespace CommonControl
         Pause,
         Error,
 
-        // What a click on ccSRun asks for: start (run), the manual window, pause and its end,
-        // the settings.
+        // The click values 003 handles: start (run), the manual window, pause and its end,
+        // settings.
         Start = Running,
         运行 = Running,
         ReturnToChar = Manual,
