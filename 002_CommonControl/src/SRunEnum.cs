@@ -10,6 +10,14 @@ namespace CommonControl
         Ready,
         Running,
         Pause,
-        Error
+        Error,
+
+        // The click values 003 handles: start (run), the manual window, pause and its end,
+        // settings.
+        Start = Running,
+        运行 = Running,
+        ReturnToChar = Manual,
+        PauseCancel = 6,
+        Settings = 7
     }
 }
