@@ -336,6 +336,7 @@ namespace MenuAuthority.DAL
                             // The language is set before LanMenuClick fires, so handlers read the
                             // new value. The whole tree is then re-translated.
                             Veltevex.Language = mi.Tag.ToString();
+                            this.systemConfig["Language"] = Veltevex.Language;
                             if (LanMenuClick != null)
                                 LanMenuClick(Veltevex.Language);
 
@@ -343,7 +344,6 @@ namespace MenuAuthority.DAL
                             {
                                 MenuSetLan(mt);
                             }
-                            this.systemConfig["Language"] = Veltevex.Language;
                         }
                     }
 
