@@ -53,7 +53,7 @@ public class PartsHostTests
     }
 
     [Fact]
-    public void The_dongle_answer_is_passed_on_and_no_answer_lets_Start_run()
+    public void The_dongle_answer_is_passed_on_and_no_answer_does_not_let_Start_run()
     {
         var host = new PartsHost(new TypeCatalog());
         var checkDog = host.Parts.GetExportedValue<ActionReturnParamsEventArgs>("CheckDog");
