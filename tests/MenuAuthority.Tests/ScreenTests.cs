@@ -102,6 +102,36 @@ public class ScreenTests
         Assert.Equal(new[] { "密码重设成功", "确定删除用户[mt-reset]?", "确定删除用户[mt-reset]?", "删除成功" }, Ui.Messages);
     }
 
+    [Fact]
+    public void A_deleted_users_finger_logs_nobody_in_when_a_new_user_gets_its_number()
+    {
+        int fpid = 0;
+        string no;
+        using (var screen = new frm_User())
+        {
+            screen.Show();
+            var grid = Ui.Find<DataGridView>(screen, "dgvUser");
+            Ui.WhenShown<frm_UserAUser>(f => { FillUser(f, "mt-fd-old", "pw", ""); f.Close(); });
+            Ui.Menu(grid, "tsmiUserAdd");
+            no = Station.Db.ExecuteScalar("select UserNo from t_SYS_User where UserName='mt-fd-old'").ToString();
+            new B_User().AddUserFinger(new UserFingerModel { UserNo = no, FingerTemplate = "tpl-mt-fd", Notes = "" }, ref fpid);
+            Ui.Select(grid, "UserName", "mt-fd-old");
+            Ui.Menu(grid, "tsmiUserDelete");
+            Ui.WhenShown<frm_UserAUser>(f => { FillUser(f, "mt-fd-new", "pw", ""); f.Close(); });
+            Ui.Menu(grid, "tsmiUserAdd");
+        }
+        Assert.Equal(1, Station.Count("select count(*) from t_SYS_User where UserName='mt-fd-new' and UserNo=@p0", no));
+        Assert.Equal(0, Station.Count("select count(*) from t_SYS_UserFinger where FingerFPID=@p0", fpid));
+
+        var api = new D_Api();
+        Ui.WhenShown<frm_LoginFinger>(f => { Ui.Find<AxZKFPEngX>(f, "axZKFPEngX1").PresentFinger("tpl-mt-fd"); f.Close(); });
+        Veltevex.IsUseFinger = true;
+        try { api.LoginComponent(); }
+        finally { Veltevex.IsUseFinger = false; }
+        Assert.Equal("指纹未登记", Ui.Messages.Last());
+        Assert.Equal("", api.loginUser["UserName"]);
+    }
+
     static void FillGroup(Form f, string no, string name)
     {
         Ui.Find<TextBox>(f, "txtGroupNo").Text = no;
@@ -274,9 +304,11 @@ public class ScreenTests
     }
 
     [Fact]
-    public void Init_after_a_confirmation_empties_users_groups_and_rights_and_sets_up_sa_and_the_default_group()
+    public void Init_after_a_confirmation_empties_users_groups_rights_and_fingers_and_sets_up_sa_and_the_default_group()
     {
         Station.User("mt-init", "pw", "default");
+        int fpid = 0;
+        new B_User().AddUserFinger(new UserFingerModel { UserNo = "mt-init-no", FingerTemplate = "tpl-mt-init", Notes = "" }, ref fpid);
         const string users = "select count(*) from t_SYS_User where UserName='mt-init'";
         using (var screen = new frm_Init())
         {
@@ -289,15 +321,35 @@ public class ScreenTests
         }
         Assert.Equal(new[] { "确定初始化用户、角色和权限?", "确定初始化用户、角色和权限?", "初始化成功" }, Ui.Messages);
         Assert.Equal(0, Station.Count(users));
+        Assert.Equal(0, Station.Count("select count(*) from t_SYS_UserFinger"));
         Assert.Equal(Veltevex.dtMenu.Rows.Count, Station.Count("select count(distinct MenuNo) from t_SYS_UserGroupAuthority where UserGroupNo='sa' and AuthNo is null"));
         Assert.Equal(new[] { "M001", "M002", "M003", "M004", "M005", "M006", "M007", "M008" },
             new D_Management().GetGroupAuthDefault().Rows.Cast<System.Data.DataRow>().Select(r => r["MenuNo"].ToString()).Distinct().OrderBy(m => m));
         Assert.True(LogIn("sysowner", "1234"));
     }
 
-    static void Press(AxZKFPEngX reader, params string[] templates)
+    /// <summary>Each press draws the sensor image; a collection between presses finalizes what the drawing left.</summary>
+    internal static void Press(AxZKFPEngX reader, params string[] templates)
     {
-        foreach (var template in templates) reader.PresentFinger(template);
+        foreach (var template in templates)
+        {
+            reader.PresentFinger(template);
+            System.GC.Collect();
+            System.GC.WaitForPendingFinalizers();
+        }
+    }
+
+    [Fact]
+    public void A_registration_in_a_program_survives_collections_between_presses()
+    {
+        // In the test's folder, on its database.
+        string exe = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "MenuAuthority.Tests.exe");
+        using (var program = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "\"" + exe + "\" mt-gc-no") { UseShellExecute = false }))
+        {
+            program.WaitForExit();
+            Assert.Equal(0, program.ExitCode);
+        }
+        Assert.Equal(1, Station.Count("select count(*) from t_SYS_UserFinger where UserNo='mt-gc-no'"));
     }
 
     [Fact]

@@ -217,7 +217,10 @@ insert into [t_SYS_UserGroupAuthority] (
                 sbSql.AppendLine("Truncate table [t_SYS_UserGroupAuthority] ");
                 aryList.Add(sbSql.ToString());
 
-                // IsAppStarted is cleared only after all four truncates succeed. On failure the
+                // The fingers go with the users.
+                aryList.Add("Truncate table [t_SYS_UserFinger] ");
+
+                // IsAppStarted is cleared only after all five truncates succeed. On failure the
                 // flag keeps its value.
                 bool x= db.ExecuteSqlTran_1(aryList);
                 if (x)

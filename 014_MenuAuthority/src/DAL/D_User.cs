@@ -469,6 +469,8 @@ insert into t_SYS_UserGroupAuthority (
         {
             try
             {
+                // A user's fingers go with the user: its number may be given to a new user.
+                object userNo = db.ExecuteScalar("select [UserNo] from [t_SYS_User] where [UserName] = @p0", pUserName);
                 System.Collections.ArrayList storedProledures = new System.Collections.ArrayList();
                 System.Text.StringBuilder sb = new System.Text.StringBuilder();
                 sb.AppendFormat(@"
@@ -478,7 +480,10 @@ insert into t_SYS_UserGroupAuthority (
       delete from t_SYS_UserGroupMapping where [UserName]= '{0}'
 ", EscapeSql(pUserName));
                 storedProledures.Add(sb.ToString());
-                return db.ExecuteSqlTran_1(storedProledures);
+                bool deleted = db.ExecuteSqlTran_1(storedProledures);
+                if (deleted && userNo != null)
+                    db.ExecuteNonQuery("delete from [t_SYS_UserFinger] where [UserNo] = @p0", userNo.ToString());
+                return deleted;
             }
             catch
             {

@@ -114,9 +114,14 @@ namespace MenuAuthority.FormsStyle2
                 {
                     int dc;
                     // The sensor image is drawn straight onto the picture box's device context at
-                    // full sensor size.
-                    dc = pictureBox1.CreateGraphics().GetHdc().ToInt32();
-                    axZKFPEngX1.PrintImageAt(dc, 0, 0, axZKFPEngX1.ImageWidth, axZKFPEngX1.ImageHeight);
+                    // full sensor size; the context and its Graphics are released after each image.
+                    using (System.Drawing.Graphics g = pictureBox1.CreateGraphics())
+                    {
+                        System.IntPtr hdc = g.GetHdc();
+                        dc = hdc.ToInt32();
+                        try { axZKFPEngX1.PrintImageAt(dc, 0, 0, axZKFPEngX1.ImageWidth, axZKFPEngX1.ImageHeight); }
+                        finally { g.ReleaseHdc(hdc); }
+                    }
                 }
             }
             catch (System.Exception ex)
