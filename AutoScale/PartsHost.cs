@@ -43,6 +43,8 @@ namespace AutoScale
             RedisDatabaseEx db15 = new RedisServer(Api.systemConfig["RedisConns"], Api.systemConfig["RedisIP"], 6379).GetDataBase(15);
             foreach (string language in languages)
                 Api.languageDic[language] = new Hashtable(db15.GetHashALL(language) ?? new Dictionary<string, string>());
+            // The same glossary for the menu's headers, which D_Api reads through Veltevex before login.
+            Veltevex.languageDic = Api.languageDic;
 
             Api.getExpiryDateDog = dongle.ExpiryDate;
             // With a handler, D_Api looks up the rights of a clicked menu and hands them to its plug-in.

@@ -143,6 +143,10 @@ namespace Printer
                  })
                  );
                 tk.Start();
+                // The engine (004) queues its finished batches only while isPrint is Y: this part reads
+                // the queue from now on.
+                if (printBarcode != null)
+                    redisDb14.RedisDatabase.HashSet("PrintBarCode", "isPrint", "Y", When.Always);
 
             }
             catch (Exception e)

@@ -34,21 +34,25 @@ public class PartsHostTests
     }
 
     [Fact]
-    public void The_glossary_is_read_from_Redis_db_15_for_the_setting_language_and_each_menu_language()
+    public void The_glossary_is_read_from_Redis_db_15_for_the_setting_language_and_each_menu_language_and_the_menu_reads_it_before_login()
     {
         var db15 = new RedisServer("", "127.0.0.1", 6379).GetDataBase(15).RedisDatabase;
         string code = "W-" + Guid.NewGuid().ToString("N");
         db15.HashSet("xx-AutoScaleTests", code, "word");
+        db15.HashSet("xx-AutoScaleTests", "M031", "Users (test)");
         try
         {
             var glossary = new PartsHost(new TypeCatalog()).Api.languageDic;
 
             Assert.Equal("word", glossary["xx-AutoScaleTests"][code]);
             Assert.Equal(new[] { "en-US", "xx-AutoScaleTests", "zh-CN", "zh-TW" }, glossary.Keys.OrderBy(k => k, StringComparer.Ordinal));
+            // D_Api's menu headers: the word of each menu number, with no Redis glossary of Veltevex's yet.
+            Assert.Equal("Users (test)", MenuAuthority.Common.Veltevex.GetWordByCode("M031"));
         }
         finally
         {
             db15.HashDelete("xx-AutoScaleTests", code);
+            db15.HashDelete("xx-AutoScaleTests", "M031");
         }
     }
 

@@ -146,24 +146,32 @@ public class WorkOrdersTests
     }
 
     [Fact]
-    public void Batch_change_of_a_finished_order_only_says_so_in_the_hosts_language()
+    public void Batch_change_of_a_finished_order_only_says_so_and_the_dialog_shows_the_hosts_language()
     {
         Veltevex.MESExist = false;
         Veltevex.rhdb15 = null;   // the dialog's base form hands the settings class its glossary
         var glossary = new RedisServer("", "127.0.0.1", 6379).GetDataBase(15).RedisDatabase;
         glossary.KeyDelete("xx-Dialogs-MF");
         glossary.HashSet("xx-Dialogs-MF", "W0115", "Order finished");
+        glossary.HashSet("xx-Dialogs-MF", "W-Dialogs-Save", "Save (MF)");   // btnSave's word in the mapping
         var changed = new List<string>();
         var host = new Dictionary<string, string> { { "Language", "xx-Dialogs-MF" } };
-        using (var form = new frm_WorkOrderModBatch(Order("MF-1", 3, 10, 10)) { systemConfig = host })
+        try
         {
-            form.EndModifyWorkOrder += (no, batch) => changed.Add(no + ":" + batch);
-            Assert.Equal(new[] { "Order finished" }, Change(form, "12"));
-            Assert.Equal("10/10", Batches("MF-1"));
-            Assert.Empty(changed);
-            Assert.NotEqual(DialogResult.OK, form.DialogResult);
+            using (var form = new frm_WorkOrderModBatch(Order("MF-1", 3, 10, 10)) { systemConfig = host })
+            {
+                form.EndModifyWorkOrder += (no, batch) => changed.Add(no + ":" + batch);
+                Assert.Equal(new[] { "Order finished" }, Change(form, "12"));
+                Assert.Equal("Save (MF)", Ui.Find<Button>(form, "btnSave").Text);
+                Assert.Equal("10/10", Batches("MF-1"));
+                Assert.Empty(changed);
+                Assert.NotEqual(DialogResult.OK, form.DialogResult);
+            }
         }
-        glossary.KeyDelete("xx-Dialogs-MF");
-        Veltevex.Language = "xx-Dialogs";
+        finally
+        {
+            glossary.KeyDelete("xx-Dialogs-MF");
+            Veltevex.Language = "xx-Dialogs";
+        }
     }
 }

@@ -28,6 +28,7 @@ public class PrinterTests
     static readonly Lazy<IActionCompose> Running = new Lazy<IActionCompose>(() =>
     {
         var part = Compose(Settings(twoD: false));
+        db14.RedisDatabase.HashDelete("PrintBarCode", "isPrint");
         part.Action();
         return part;
     });
@@ -123,6 +124,8 @@ public class PrinterTests
         string order = "PT1-" + Run;
         long mark = Mark();
         Queue(Batch(order, 3, Weighing(1, 0.010m), Weighing(2, 0.011m)));
+        // The engine queues batches only while the reader says it reads them.
+        Assert.Equal("Y", db14.GetHashValue("PrintBarCode", "isPrint"));
 
         var label = Assert.Single(Labels(mark, 1));
         Assert.Equal(new[] { "openport TSC", "setup 76,38,4,8,0,3,0", "clearbuffer" }, label.Take(3));

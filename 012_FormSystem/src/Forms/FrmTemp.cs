@@ -29,15 +29,19 @@ namespace FrmTemp
         }
 
         /// <summary>
-        /// Called first in the dialog's Load: the form and Veltevex's words follow the host's current
-        /// language, which the host keeps in systemConfig["Language"] (IFrmTemp otherwise reads the
-        /// Language setting); the operator the dialogs log is the host's signed-in user.
+        /// Called first in the dialog's Load: the form (translated again) and Veltevex's words follow the
+        /// host's current language, which the host keeps in systemConfig["Language"] (IFrmTemp otherwise
+        /// reads the Language setting); the operator the dialogs log is the host's signed-in user.
         /// </summary>
         public void fromInitialize()
         {
             string language, user;
             if (systemConfig != null && systemConfig.TryGetValue("Language", out language) && !string.IsNullOrEmpty(language))
+            {
                 FrmLanguage = Veltevex.Language = language;
+                // IFrmTemp translated the form on its own Load, before this call, in the start-up language.
+                SetLanguage();
+            }
             if (loginUser != null && loginUser.TryGetValue("UserName", out user) && !string.IsNullOrEmpty(user))
                 Veltevex.UserName = user;
         }
