@@ -183,6 +183,8 @@ namespace BaseData.DAL
                     {
                         // With union all, the result takes its column names from the first select.
                         // The MT rows therefore also appear under cbPartNo.
+                        if (Veltevex.IntegratedDbMode)
+                            sbSql.AppendLine(string.Format(" and Corp='{0}' and MachineID={1}", Veltevex.BU_Code, Veltevex.MachineID));
                         sbSql.AppendLine(" union all");
                         sbSql.AppendFormat("select id,Corp,MachineID,BucketNo,PartNo,EditTime from t_BAS_Buckets where CAST(RIGHT(BucketNo,2) AS INT)<={0} and BucketGroup='MT' ", Veltevex.MSBucketNum);
                     }
