@@ -157,7 +157,7 @@ namespace BaseData.DAL
 
         /// <summary>
         /// isDefault is the shift's current state. True turns default off for this shift alone.
-        /// False makes this the default and clears the flag on every other shift, with both updates
+        /// False makes this the default and clears the flag on every other shift of the current scope, with both updates
         /// sent together.
         /// </summary>
         public void SetShiftDefault(string ShiftGuid, bool isDefault)
@@ -184,6 +184,8 @@ namespace BaseData.DAL
                     sbSql.AppendLine(" update t_BAS_Shifts  ");
                     sbSql.AppendLine(" set IsDefault= 0 ");
                     sbSql.AppendLine(string.Format(" where [GUID] != '{0}'", SqlText(ShiftGuid)));
+                    if (Veltevex.IntegratedDbMode)
+                        sbSql.AppendLine(string.Format(" and Corp='{0}' and MachineID={1}", Veltevex.BU_Code, Veltevex.MachineID));
                     arrSql.Add(sbSql.ToString());
                     new DB().ExecuteSqlTran_1(arrSql);
                 }
