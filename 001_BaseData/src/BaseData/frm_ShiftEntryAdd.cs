@@ -239,13 +239,14 @@ namespace BaseData
                     return (message == null) ? "班次时间段有重复，请确认" : message;
                 }
 
-                // The whole shift may span at most 1440 minutes from its earliest existing start.
+                // The whole shift, new entry included, may span at most 1440 minutes from its earliest start to its latest end.
                 // An earliest start of 480 with a new end of 1980 gives 1500 and is rejected,
                 // while an end of 1920 passes.
                 if (dtShiftEntrys.Rows.Count > 0)
                 {
-                    var c = Convert.ToInt32(dtShiftEntrys.AsEnumerable().Min(a => a.Field<int>("StartTimeMinutes")));
-                    if ((EndTimeM - Convert.ToInt32(c)) > 1440)
+                    var c = Math.Min(StartTimeM, Convert.ToInt32(dtShiftEntrys.AsEnumerable().Min(a => a.Field<int>("StartTimeMinutes"))));
+                    var maxEnd = Math.Max(EndTimeM, Convert.ToInt32(dtShiftEntrys.AsEnumerable().Max(a => a.Field<int>("EndTimeMinutes"))));
+                    if ((maxEnd - Convert.ToInt32(c)) > 1440)
                     {
                         message = FormSystem.Common.Veltevex.GetWordByCode("W0923");
 
