@@ -79,7 +79,7 @@ namespace Controller
                             binding.Mode = BindingMode.TwoWay;
                             chechbox.SetBinding(CheckBox.IsCheckedProperty, binding);
                             ScaleSelectGrid.Children.Add(chechbox);
-                            Grid.SetColumn(chechbox, i);
+                            Grid.SetColumn(chechbox, ScaleSelectGrid.ColumnDefinitions.Count - 1);
                         }
                     }
                 }
