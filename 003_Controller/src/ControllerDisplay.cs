@@ -86,11 +86,11 @@ namespace Controller
         {
             get
             {
-                return (Visibility)GetValue(UIElement.VisibilityProperty);
+                return (Visibility)GetValue(FactoryDogProperty);
             }
             set
             {
-                SetValue(UIElement.VisibilityProperty, value);
+                SetValue(FactoryDogProperty, value);
             }
         }
 
@@ -392,10 +392,14 @@ namespace Controller
                     this.IChangeLanguage();
 
                     // 厂内试机，定期检查
-                    thread = new Thread(new ParameterizedThreadStart(ReadThread));
-                    // ReadThread blocks in Sleep and shows a modal dialog, so it runs on its own
-                    // thread rather than the dispatcher.
-                    thread.Start();
+                    if (thread == null || !thread.IsAlive)
+                    {
+                        thread = new Thread(new ParameterizedThreadStart(ReadThread));
+                        thread.IsBackground = true;
+                        // ReadThread blocks in Sleep and shows a modal dialog, so it runs on its own
+                        // thread rather than the dispatcher.
+                        thread.Start();
+                    }
                 }
             }
             catch (Exception ex)
