@@ -272,8 +272,8 @@ namespace ControllerLib.Business.Component
                                 break;
                             }
                             // Switching between manual and automatic, or stopping, ends the wait
-                            // without handling; the completion handler below still goes on unless
-                            // Running is false.
+                            // without handling; the completion handler below goes on only while
+                            // the machine is running in automatic mode.
                             if (!SystemState.Running || !SystemState.AM)
                             {
                                 //手自动切换或者中断，不往下走的
@@ -292,6 +292,10 @@ namespace ControllerLib.Business.Component
                         // Flag is cleared here too because the loop can exit on an AM change with
                         // the flag still set.
                         TotalCheckStationParameter.WriteStationAttribute.ReweighingOverproof = false;
+                        if (!SystemState.AM)
+                        {
+                            return;
+                        }
 
                         ArrayList l2 = new ArrayList();
                         l2.Add("总重检重超差");
