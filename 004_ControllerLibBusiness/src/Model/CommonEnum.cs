@@ -366,7 +366,7 @@ namespace ControllerLib.Business.Model
             SaveEndStationComplete=3,
             MoveComplete=4,
             HandshakeStart=5,
-            HandshakeComplete=5
+            HandshakeComplete=6
             
         }
     }
