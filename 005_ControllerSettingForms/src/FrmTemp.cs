@@ -321,9 +321,10 @@ namespace ControllerSetting.Forms
                 {
                     //BOOL
                     case 3:
-                        // Convert.ToBoolean on a string accepts only "true" or "false" in any
-                        // case; any other text throws FormatException.
-                        item.Value = Convert.ToBoolean(value) ? "1" : "0";
+                        // "1" and "0" are kept as they are; other text goes to Convert.ToBoolean,
+                        // which accepts only "true" or "false" in any case and otherwise throws
+                        // FormatException.
+                        item.Value = (value == "1" || (value != "0" && Convert.ToBoolean(value))) ? "1" : "0";
                         break;
                     //INT
                     case 7:
