@@ -84,9 +84,11 @@ namespace RedisService.Redis
         /// </summary>
         public void RemoveAllKey(string IP, int Index)
         {
-            var c = ConnectionMultiplexer.Connect(string.Format("{0},allowAdmin=true", IP));
-            var s = c.GetServer(IP, 6379);
-            s.FlushDatabase(Index);
+            using (var c = ConnectionMultiplexer.Connect(string.Format("{0},allowAdmin=true", IP)))
+            {
+                var s = c.GetServer(IP, 6379);
+                s.FlushDatabase(Index);
+            }
 
         }
     }
