@@ -104,13 +104,15 @@ namespace Printer
         {
             try
             {
-                // The poll loop runs on its own task and never ends; an exception inside it ends
-                // the task without reaching the catch below, which only covers starting it.
+                // The poll loop runs on its own task and never ends; an exception inside one poll
+                // is logged and polling goes on, while the catch below only covers starting it.
                 var tk = new Task(
                  new Action(() =>
                  {
                      while (true)
                      {
+                         try
+                         {
                          if (printBarcode != null)
                          {
                              // Change detection compares strings, so any different value counts as
@@ -135,6 +137,11 @@ namespace Printer
                                      }
                                  }
                              }
+                         }
+                         }
+                         catch (Exception ex)
+                         {
+                             Log.GetIns().WriteErrorLog(ex, Log.LogType.DEV_LOG);
                          }
                          // Polls the cache twice a second.
                          System.Threading.Thread.Sleep(500);
