@@ -32,12 +32,13 @@ namespace FormSystem.BLL
         {
             try
             {
-                // Save errors are only logged, so the caller is not told when a save fails.
+                // Save errors are logged and then passed on to the caller.
                 new D_BucketStockAdjust().SaveBucketStockAdjustment(lt);
             }
             catch(Exception ex)
             {
                 Log.GetIns().WriteErrorLog(ex, Log.LogType.Task);
+                throw;
             }
         }
 
