@@ -7,8 +7,8 @@ using System.Data;
 namespace FormSystem.BLL
 {
     /// <summary>
-    /// Every method logs failures and returns a fallback instead of throwing, so callers never see
-    /// data errors from this class.
+    /// Read and check methods log failures and return a fallback instead of throwing; add, delete,
+    /// storage and import methods log failures and rethrow them to the caller.
     /// </summary>
     public class B_MaterialBarcode
     {
@@ -64,8 +64,9 @@ namespace FormSystem.BLL
             }
             catch (Exception ex)
             {
-                // The error is swallowed, so the caller cannot tell whether the barcode was added.
+                // The error is logged and rethrown, so the caller knows the barcode was not added.
                 Log.GetIns().WriteErrorLog(ex, Log.LogType.ADMIN_OPERATION);
+                throw;
             }  
         }
 
@@ -99,9 +100,10 @@ namespace FormSystem.BLL
             }
             catch (Exception ex)
             {
-                // The error is swallowed, so the caller cannot tell whether the barcode was
+                // The error is logged and rethrown, so the caller knows the barcode was not
                 // deleted.
                 Log.GetIns().WriteErrorLog(ex, Log.LogType.ADMIN_OPERATION);
+                throw;
             }  
         }
 
@@ -150,12 +152,13 @@ namespace FormSystem.BLL
             try
             {
                 // dWt is passed unchecked; zero or negative weights reach the data layer as they
-                // are. Failures are only logged.
+                // are. Failures are logged and rethrown.
                 new D_MaterialBarcode().AddTankStorageWithoutBarcode(MaterialNo, TankNo, dWt);
             }
             catch (Exception ex)
             {
                 Log.GetIns().WriteErrorLog(ex, Log.LogType.ADMIN_OPERATION);
+                throw;
             }  
         }
 
@@ -174,8 +177,8 @@ namespace FormSystem.BLL
             catch (Exception ex)
             {
                 Log.GetIns().WriteErrorLog(ex, Log.LogType.ADMIN_OPERATION);
-                // 0 is returned on failure, the same value as an import that brought in no rows.
-                return 0;
+                // The error is rethrown so a failed import is not mistaken for an empty one.
+                throw;
             }  
         }
 
@@ -224,13 +227,14 @@ namespace FormSystem.BLL
         {
             try
             {
-                // The error is swallowed, so the caller cannot confirm that the stock was
+                // The error is logged and rethrown, so the caller knows when the stock was not
                 // recorded.
                 new D_MaterialBarcode().AddMSTankStorage(MaterialNo, dWt, Barcode, LotNo,MachineID);
             }
             catch (Exception ex)
             {
                 Log.GetIns().WriteErrorLog(ex, Log.LogType.ADMIN_OPERATION);
+                throw;
             } 
         }
         #endregion
