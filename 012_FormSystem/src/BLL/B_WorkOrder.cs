@@ -202,8 +202,8 @@ namespace FormSystem.BLL
         }
 
         /// <summary>
-        /// Always returns true. A failure to update the state is swallowed, so callers cannot use
-        /// the return value to tell whether the order state changed.
+        /// Returns true when the state was updated and false when the update failed, so callers can
+        /// use the return value to tell whether the order state changed.
         /// </summary>
         public bool UpdateWorkOrderState(string strWorkOrderNo, int OrderState)
         {
@@ -213,6 +213,7 @@ namespace FormSystem.BLL
             }
             catch (Exception)
             {
+                return false;
             }
 
             return true;
@@ -271,8 +272,7 @@ namespace FormSystem.BLL
 
         /// <summary>
         /// Only starts the booking and always returns true. The work runs on a thread-pool thread,
-        /// and any exception from the data layer is swallowed there, so the caller never learns
-        /// whether the booking succeeded or finished.
+        /// and any exception from the data layer is shown in a message box when the work completes.
         /// </summary>
         public bool BucketStockWorkOrder(string WorkOrderNo, int Flag)
         {
@@ -288,13 +288,14 @@ namespace FormSystem.BLL
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
             };
-            // The completion handler is empty, so no result or error from the background work ever
-            // reaches the form.
+            // The completion handler shows any error from the background work.
             worker.RunWorkerCompleted += delegate (object send, RunWorkerCompletedEventArgs args)
             {
-
+                if (args.Error != null)
+                    MessageBox.Show(args.Error.Message);
             };
             worker.RunWorkerAsync();
             return true;
