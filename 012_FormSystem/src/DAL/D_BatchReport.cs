@@ -267,6 +267,7 @@ namespace FormSystem.DAL
                     strSql.AppendLine(" left join t_BAS_MaterialBarcode t4 on t3.Barcode=t4.Barcode ");
                     strSql.AppendLine(" left join t_BAS_BucketStock t5 on t4.Barcode=t5.Barcode ");
                     strSql.AppendLine(string.Format(" where t1.WorkOrderNo='{0}' and t1.Batch={1}", EscapeSql(rm.WorkOrderNo), Convert.ToInt32(rm.Batch)));
+                    strSql.AppendLine(" and t1.IsValid=1");
                 }
                 else
                 {
