@@ -238,11 +238,11 @@ namespace FormSystem.DAL
                     sb.AppendLine(" ,l.[MaterialNo] ");
                     sb.AppendLine(" ,SUM(ISNULL(l.[UnitBarcodeWeight],0))  as  BarcodeWeight   ");
                     sb.AppendLine(" FROM [dbo].[t_BAS_MaterialBarcode] l ");
-                    // Joining to stock rows per material repeats each barcode once for every
-                    // matching stock row. The SUM of UnitBarcodeWeight grows with that row count.
+                    // Stock rows are grouped per material first, so each barcode joins at most
+                    // one row and the SUM of UnitBarcodeWeight counts it once.
                     // The "is not null" filter turns the left join into an inner join, which drops
                     // materials that are scanned directly.
-                    sb.AppendLine(" left join [dbo].[t_BAS_BucketStock] r ");
+                    sb.AppendLine(" left join (select MaterialNo,MAX(BucketNo) BucketNo from [dbo].[t_BAS_BucketStock] group by MaterialNo) r ");
                     sb.AppendLine(" on l.MaterialNo=r.MaterialNo ");
                     sb.AppendLine(" where r.BucketNo is not null ");//过滤掉直扫物料
                     sb.AppendLine(" and l.BeUsed=0 ");
@@ -287,7 +287,7 @@ namespace FormSystem.DAL
                     sb.AppendLine(" ,r.MachineID");
                     sb.AppendLine(" ,r.Corp");
                     sb.AppendLine(" FROM LineInventory.[dbo].[t_BAS_MaterialBarcode] l ");
-                    sb.AppendLine(" left join LineInventory.[dbo].[t_BAS_BucketStock] r ");
+                    sb.AppendLine(" left join (select Corp,MachineID,MaterialNo,MAX(BucketNo) BucketNo from LineInventory.[dbo].[t_BAS_BucketStock] group by Corp,MachineID,MaterialNo) r ");
                     sb.AppendLine(" on l.MaterialNo=r.MaterialNo ");
                     // The Corp and machine filter sits in the ON clause, so stock rows from other
                     // machines fail the join. The WHERE filter then drops those barcodes.
