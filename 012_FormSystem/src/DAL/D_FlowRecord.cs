@@ -58,6 +58,14 @@ namespace FormSystem.DAL
                 {
                     dbNameList.Add(dbName);
                 }
+                for (var month = new DateTime(dateTimeFrom.Year, dateTimeFrom.Month, 1).AddMonths(1); month < new DateTime(dateTimeTo.Year, dateTimeTo.Month, 1); month = month.AddMonths(1))
+                {
+                    var dbNameMid = "Flowrecord_" + month.ToString("yyyyMM") + "01";
+                    if (isDBName(dbNameMid))
+                    {
+                        dbNameList.Add(dbNameMid);
+                    }
+                }
                 dbName1 = "Flowrecord_" + dateTimeTo.ToString("yyyyMM") + "01";
                 if (isDBName(dbName1))
                 {
@@ -120,19 +128,27 @@ namespace FormSystem.DAL
                     sb.AppendLine(" and Speed = 5 ");
                 }
                 sb.AppendLine(sbWhere.ToString());
+                for (int i = 1; i < dbNameList.Count - 1; i++)
+                {
+                    sb.AppendLine("union all");
+                    sb.AppendLine($"select * from {dbNameList[i]}.[dbo].[flowrecord] ");
+                    sb.Append($" where  CreateTime >= '{dateTimeFrom.ToString("yyyy-MM-dd")} 0:00:00' and CreateTime <= '{dateTimeTo.ToString("yyyy-MM-dd")} 23:59:59' ");
+                    sb.AppendLine(" and Speed = 5 ");
+                    sb.AppendLine(sbWhere.ToString());
+                }
                 //第二个库
-                if (dbNameList.Count == 2)
+                if (dbNameList.Count >= 2)
                 {
                     sb.AppendLine("union all");
                     // The second month's filter starts at its first day, so the two parts of the
                     // union do not overlap.
-                    sb.AppendLine($"select * from {dbNameList[1]}.[dbo].[flowrecord] ");
+                    sb.AppendLine($"select * from {dbNameList[dbNameList.Count - 1]}.[dbo].[flowrecord] ");
                     sb.Append($" where  CreateTime >= '{dateTimeTo.ToString("yyyy-MM")}-01 0:00:00' and CreateTime <= '{dateTimeTo.ToString("yyyy-MM-dd")} 23:59:59' ");
                     sb.AppendLine(" and Speed = 5 ");
                     sb.AppendLine(sbWhere.ToString());
                 }
                 sb.AppendLine(") a");
-                // "select *" across both databases needs the flowrecord tables to have the same
+                // "select *" across the monthly databases needs the flowrecord tables to have the same
                 // column layout in every monthly database.
                 sb.AppendLine("order by WorkOrderNo, Batch, TankNo asc");
                 return new Tuple<DataTable, List<string>>(db.ExecuteDataTable(sb.ToString()), dbNameList);
@@ -182,10 +198,10 @@ namespace FormSystem.DAL
                 sb.AppendLine($" select ID, WorkOrderNo, Batch, TankNo,Speed,SpeedGUID, SetValue, Frequency, BatchSecond, RealTimeValue,TableValueDateTime from {dbNameList[0]}.[dbo].[flowrecord] ");
                 sb.AppendLine(sbWhere.ToString());
                 //第二个库
-                if (dbNameList.Count == 2)
+                for (int i = 1; i < dbNameList.Count; i++)
                 {
                     sb.AppendLine("union all");
-                    sb.AppendLine($" select ID, WorkOrderNo, Batch, TankNo,Speed,SpeedGUID, SetValue, Frequency, BatchSecond, RealTimeValue,TableValueDateTime from {dbNameList[1]}.[dbo].[flowrecord] ");
+                    sb.AppendLine($" select ID, WorkOrderNo, Batch, TankNo,Speed,SpeedGUID, SetValue, Frequency, BatchSecond, RealTimeValue,TableValueDateTime from {dbNameList[i]}.[dbo].[flowrecord] ");
                     sb.AppendLine(sbWhere.ToString());
                 }
                 sb.AppendLine(") a");
