@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Globalization;
 using FormSystem.dbHelper;
 using System.Data;
 using System.Windows.Forms;
@@ -30,7 +31,7 @@ namespace FormSystem.DAL
                 // does not, no date filter is added.
                 if (!String.IsNullOrWhiteSpace(interfaceLogModel.CreateTimeFrom.ToString()) 
                     && !String.IsNullOrWhiteSpace(interfaceLogModel.CreateTimeTo.ToString()))
-                    strSql.AppendLine(String.Format(" and (CreateTime >='{0}' and CreateTime <='{1}') ", interfaceLogModel.CreateTimeFrom, interfaceLogModel.CreateTimeTo));
+                    strSql.AppendLine(String.Format(CultureInfo.InvariantCulture, " and (CreateTime >='{0:yyyy-MM-dd HH:mm:ss}' and CreateTime <='{1:yyyy-MM-dd HH:mm:ss}') ", interfaceLogModel.CreateTimeFrom, interfaceLogModel.CreateTimeTo));
                 if (Common.Veltevex.IntegratedDbMode)
                     strSql.AppendLine(string.Format(" and Corp='{0}' and MachineID={1}", Common.Veltevex.BU_Code, Common.Veltevex.MachineID));
                 // Newest entries come first.
