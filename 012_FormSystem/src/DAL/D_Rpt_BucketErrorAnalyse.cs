@@ -41,7 +41,7 @@ namespace FormSystem.DAL
                 if (!string.IsNullOrEmpty(tankNo))
                 {
                     // The filter starts with "and" because it is appended after each month's where
-                    // clause. The same text is reused for both months.
+                    // clause. The same text is reused for every month.
                     queryWhereSB.AppendLine(string.Format(" and  TankNo = '{0}' ", EscapeSql(tankNo)));
                 }
 
@@ -59,7 +59,7 @@ namespace FormSystem.DAL
                     querySB.AppendLine(string.Format(" where  CreateTime >= '{0} 0:00:00' and CreateTime <= '{1} 23:59:59' ", dateTimeFrom.ToString("yyyy-MM-dd"), dateTimeTo.ToString("yyyy-MM-dd")));
                     querySB.AppendLine(" and Speed = 5 ");
                 }
-                else if (DBNameList.Count == 2)//跨月，开始月查到月底
+                else if (DBNameList.Count >= 2)//跨月，开始月查到月底
                 {
                     // The first month is read up to its last day. For example, 2024-03-15 plus
                     // (1-15) days gives 03-01, plus one month gives 04-01, and minus one day gives
@@ -70,17 +70,24 @@ namespace FormSystem.DAL
                 // The tank filter must follow the Speed condition of the same select, before any
                 // union.
                 querySB.AppendLine(queryWhereSB.ToString());
-                if (DBNameList.Count == 2)
+                for (int i = 1; i < DBNameList.Count - 1; i++)
                 {
                     querySB.AppendLine("union all");
-                    querySB.AppendLine(string.Format("select * from {0}.[dbo].[flowrecord] ", DBNameList[1]));
-                    // The second database is read from the first of the end month up to the end
+                    querySB.AppendLine(string.Format("select * from {0}.[dbo].[flowrecord] ", DBNameList[i]));
+                    querySB.AppendLine(" where Speed = 5 ");
+                    querySB.AppendLine(queryWhereSB.ToString());
+                }
+                if (DBNameList.Count >= 2)
+                {
+                    querySB.AppendLine("union all");
+                    querySB.AppendLine(string.Format("select * from {0}.[dbo].[flowrecord] ", DBNameList[DBNameList.Count - 1]));
+                    // The last database is read from the first of the end month up to the end
                     // date.
                     querySB.Append(string.Format(" where  CreateTime >= '{0} 0:00:00' and CreateTime <= '{1} 23:59:59' ", (dateTimeTo.ToString("yyyy-MM") + "-01"), dateTimeTo.ToString("yyyy-MM-dd")));
                     querySB.AppendLine(" and Speed = 5 ");
                     querySB.AppendLine(queryWhereSB.ToString());
                 }
-                // Wrapping both selects in a derived table lets the final order by apply to the
+                // Wrapping all selects in a derived table lets the final order by apply to the
                 // combined rows.
                 querySB.AppendLine(") a");
                 querySB.AppendLine("order by TankNo asc");
@@ -108,7 +115,7 @@ namespace FormSystem.DAL
 
             string str1 = string.Empty, str2 = string.Empty;
             // Months are compared as yyyyMM text. Names take the form Flowrecord_yyyyMM01, and
-            // only the first and last months of the range are looked up.
+            // every month of the range is looked up.
             if (dateTimeTo.ToString("yyyyMM") == dateTimeFrom.ToString("yyyyMM"))//同一个月
             {
                 str1 = "Flowrecord_" + dateTimeFrom.ToString("yyyyMM") + "01";
@@ -126,6 +133,15 @@ namespace FormSystem.DAL
                 if (isDBName(str1))
                 {
                     result.Add(str1);
+                }
+
+                for (DateTime month = dateTimeFrom.Date.AddDays(1 - dateTimeFrom.Day).AddMonths(1); month < dateTimeTo.Date.AddDays(1 - dateTimeTo.Day); month = month.AddMonths(1))
+                {
+                    string strMid = "Flowrecord_" + month.ToString("yyyyMM") + "01";
+                    if (isDBName(strMid))
+                    {
+                        result.Add(strMid);
+                    }
                 }
 
                 str2 = "Flowrecord_" + dateTimeTo.ToString("yyyyMM") + "01";
