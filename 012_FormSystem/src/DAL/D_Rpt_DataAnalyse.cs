@@ -53,7 +53,7 @@ declare @StartTime DateTime,@EndTime DateTime,@TempTime DATETIME
 select [Date],sum(BatchWeight) Weight from ( 
  (select CONVERT(varchar(100), CreateTime,23) [Date],BatchWeight from t_MFG_WorkOrderCompletionBarcode 
  where CreateTime > @StartTime and CreateTime < @EndTime )
- union
+ union all
   (SELECT [Date],[Weight] FROM #TMP)
  ) t1 group by [Date] 
  order by [Date] 
@@ -92,7 +92,7 @@ select [Date],sum(BatchWeight) Weight from
     from PMS.dbo.t_MFG_WorkOrderCompletionBarcode 
     where CreateTime > @StartTime and CreateTime < @EndTime
     and Corp=@Corp and MachineID= @MachineID 
-    union
+    union all
     SELECT [Date],[Weight] FROM #TMP 
 ) t1 group by [Date] 
 order by [Date] 
@@ -174,7 +174,7 @@ END
 select [Date],sum(BatchWeight) Weight from ( 
  (select CONVERT(varchar(13), CreateTime,120) + ':00:00'  [Date],BatchWeight from t_MFG_WorkOrderCompletionBarcode 
  where CreateTime > @StartTime and CreateTime < @EndTime )
- union
+ union all
   (SELECT [Date],[Weight] FROM #TMP)
  ) t1 group by [Date] 
  order by [Date] 
@@ -213,7 +213,7 @@ select [Date],sum(BatchWeight) Weight from
     from PMS.dbo.t_MFG_WorkOrderCompletionBarcode 
     where CreateTime > @StartTime and CreateTime < @EndTime 
     and Corp=@Corp and MachineID= @MachineID 
-    union
+    union all
     SELECT [Date],[Weight] FROM #TMP
 ) t1 group by [Date] 
 order by [Date] 
