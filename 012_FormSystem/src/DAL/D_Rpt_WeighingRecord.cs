@@ -52,6 +52,10 @@ namespace FormSystem.DAL
 					list.Add("[" + name.Substring(1, name.Length - 2).Replace("]", "]]") + "]");
 				}
 				string col_a = String.Join(",", list);
+				if (list.Count == 0)
+				{
+					return mydb.ExecuteDataTable("select WorkOrderNo,Batch from t_MFG_WeighingRecord where 1=0");
+				}
 				
 				sb.Clear();
 				sb.AppendFormat("select WorkOrderNo,Batch,{0} from (select WorkOrderNo,Batch,MaterialNo, ",col_a);
@@ -567,7 +571,7 @@ namespace FormSystem.DAL
 				sb.AppendLine("left join t_MFG_Formula t3 on t3.GUID = t2.FormulaGUID ");
 				// NGBatch is grouped per work order first and then summed per formula in the outer
 				// query. Because of this, each work order's NG count is added only once.
-				sb.AppendLine("group by t3.FormulaCode,t3.FormulaName ,t6.NGBatch ");
+				sb.AppendLine("group by t3.FormulaCode,t3.FormulaName ,t1.WorkOrderNo,t6.NGBatch ");
 				sb.AppendLine(") tt group by  FormulaCode,FormulaName)tn ");
 
 				return mydb.ExecuteDataTable(sb.ToString());
