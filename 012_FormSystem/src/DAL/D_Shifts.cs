@@ -194,7 +194,7 @@ namespace FormSystem.DAL
 
                 // isDefault is the shift's current flag, so the call toggles it. True clears the
                 // flag on this shift. False makes this shift the default and clears the flag on
-                // every other row.
+                // every other row (in integrated mode, every other row of this machine).
                 if (isDefault)
                 {
                     sql.AppendLine(" update t_BAS_Shifts  ");
@@ -215,6 +215,10 @@ namespace FormSystem.DAL
                     sql.AppendLine(" update t_BAS_Shifts  ");
                     sql.AppendLine(" set IsDefault= 0 ");
                     sql.AppendLine(string.Format(" where [GUID] != '{0}'", SqlText(ShiftGuid)));
+                    if (Common.Veltevex.IntegratedDbMode)
+                    {
+                        sql.AppendLine(string.Format(" and Corp='{0}' and MachineID={1}", Common.Veltevex.BU_Code, Common.Veltevex.MachineID));
+                    }
                     List.Add(sql.ToString());
 
                     DB sqlDB = new DB();
