@@ -341,7 +341,7 @@ namespace FormSystem.DAL
             try
             {
                 MemoryStream stream = new MemoryStream();
-                xmlText = new XmlTextWriter(stream, Encoding.Default);
+                xmlText = new XmlTextWriter(stream, new UTF8Encoding(false));
                 xmlDS.WriteXml(xmlText);
                 int count = (int)stream.Length;
                 byte[] arr = new byte[count];
@@ -462,11 +462,11 @@ namespace FormSystem.DAL
                 foreach (MachineParametersModel m in ltMpm)
                 {
                     sql.AppendFormat("update t_BAS_MachineParameter set Speed2={0},Speed3={1},Inching={2},DropDiff={3},Tolerance={4} where id={5}"
-                        , m.Speed2 == null ? null : m.Speed2 / th
-                        , m.Speed3 == null ? null : m.Speed3 / th
-                        , m.Inching == null ? null : m.Inching / th
-                        , m.DropDiff == null ? null : m.DropDiff / th
-                        , m.Tolerance == null ? null : m.Tolerance / th
+                        , m.Speed2 == null ? (object)"null" : m.Speed2 / th
+                        , m.Speed3 == null ? (object)"null" : m.Speed3 / th
+                        , m.Inching == null ? (object)"null" : m.Inching / th
+                        , m.DropDiff == null ? (object)"null" : m.DropDiff / th
+                        , m.Tolerance == null ? (object)"null" : m.Tolerance / th
                         , m.id);
                     ltSql.Add(sql.ToString());
                     // Reset so that each list entry holds a single update.
