@@ -191,7 +191,7 @@ namespace FormSystem.DAL
                         AlarmGroup = a.Field<string>("AlarmGroup"),
                         AlarmTime = a.Field<string>("AlarmTime"),
                         AlarmCode = a.Field<string>("AlarmCode"),
-                        AlarmMsg = Veltevex.GetWordByCode("AlarmMsg", a.Field<string>("AlarmMsg")),
+                        AlarmMsg = Veltevex.GetWordByCode(a.Field<string>("AlarmMsg"), a.Field<string>("AlarmMsg")),
                         Notes = a.Field<string>("Notes")
                     });
 
