@@ -43,6 +43,11 @@ namespace FormSystem.Forms
         /// unique.
         /// </summary>
         private List<string> randNameLsit = new List<string>();
+        /// <summary>
+        /// One generator for all GetColName calls on this form instance, so names drawn within the
+        /// same clock tick still differ.
+        /// </summary>
+        private readonly Random colNameRand = new Random();
         private void frm_Rpt_RdlcMaterialConsumptionExport_Load(object sender, EventArgs e)
         {
             this.Text = GetLangName("frm_Rpt_MaterialConsumption", "原料耗用查询");
@@ -255,13 +260,9 @@ namespace FormSystem.Forms
             string[] allChar = "a,b,c,d,e,f,g,h,i,j,k,l,m,n,o,p,q,r,s,t,u,v,w,x,y,z".Split(',');
             string RandomCode = "";
             int temp = -1;
-            Random rand = new Random();
+            Random rand = colNameRand;
             for (int i = 0; i < codeCount; i++)
             {
-                if (temp != -1)
-                {
-                    rand = new Random(temp * i * ((int)DateTime.Now.Ticks));
-                }
                 int t = rand.Next(allChar.Length - 1);
 
                 while (temp == t)
