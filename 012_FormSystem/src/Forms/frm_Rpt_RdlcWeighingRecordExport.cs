@@ -6,6 +6,7 @@ using Microsoft.Reporting.WinForms;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -199,7 +200,7 @@ namespace FormSystem.Forms
                     var widthStr = TablixNode.ChildNodes[j].InnerText;
                     if (!string.IsNullOrEmpty(widthStr))
                     {
-                        width += Convert.ToDouble(widthStr.Replace("cm", ""));
+                        width += Convert.ToDouble(widthStr.Replace("cm", ""), CultureInfo.InvariantCulture);
                     }
                 }
             }
@@ -213,7 +214,7 @@ namespace FormSystem.Forms
                 {
                     if (textNode.ChildNodes[5] != null)
                     {
-                        textNode.ChildNodes[5].InnerText = width + "cm";
+                        textNode.ChildNodes[5].InnerText = width.ToString(CultureInfo.InvariantCulture) + "cm";
                     }
                 }
             }
