@@ -184,9 +184,11 @@ namespace FormSystem.Forms
                         return;
                     }
                     //直接更新工单目标批次数据库即可
-                    bwo.UpdateWorkOrder(modWom);
-                    // The new target is already saved here. Returning from these checks keeps it
-                    // but skips the operation log and the event.
+                    if (!Veltevex.MESExist)
+                    {
+                        bwo.UpdateWorkOrder(modWom);
+                    }
+                    // With MES, the new target is saved only after these checks pass.
                     if (Veltevex.MESExist)
                     {
                         if (Veltevex.ScaleNum > 0)
@@ -227,6 +229,7 @@ namespace FormSystem.Forms
                             return;
                         }
 
+                        bwo.UpdateWorkOrder(modWom);
                         modWom.FinishBatchNum = int.Parse(s完工批次);
                         modWom.WorkOrderNo = txtWorkOrderNo.Text;
 
