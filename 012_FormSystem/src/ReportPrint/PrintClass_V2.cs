@@ -168,7 +168,7 @@ namespace FormSystem.ReportPrint
                 {
                     if (this.datagrid.Columns[i].Width > 0)
                     {//欄位長度
-                        printstring = this.datagrid.Rows[j].Cells[i].Value.ToString();
+                        printstring = Convert.ToString(this.datagrid.Rows[j].Cells[i].Value);
                         e.Graphics.DrawString(printstring, this.contentFont, this.brush, (float)x, (float)y);
                         cellwidth = (int)((double)this.datagrid.Columns[i].Width / DataGridWidth * ((double)this.PrintPageWidth - linebegin * 2));
                         x = x + cellwidth + column_space;
