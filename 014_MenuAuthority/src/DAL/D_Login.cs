@@ -29,7 +29,7 @@ namespace MenuAuthority.DAL
             try
             {
                 System.Text.StringBuilder sb = new System.Text.StringBuilder();
-                sb.AppendLine("\r\n    select distinct t1.UserName from t_sys_user t1\r\n    left join t_SYS_UserGroupMapping t2 \r\n    on t1.UserName=t2.UserName\r\n    where t2.UserGroupNo != 'sa'\r\n");
+                sb.AppendLine("\r\n    select distinct t1.UserName from t_sys_user t1\r\n    left join t_SYS_UserGroupMapping t2 \r\n    on t1.UserName=t2.UserName\r\n    where (t2.UserGroupNo is null or t2.UserGroupNo != 'sa')\r\n");
                 return db.ExecuteDataTable(sb.ToString());
             }
             catch
