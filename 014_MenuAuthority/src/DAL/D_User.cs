@@ -184,7 +184,7 @@ insert into t_SYS_UserGroupAuthority (
 	  insert into t_SYS_UserGroupAuthority (
 	  UserGroupNo,MenuNo,AuthNo,CreateTime,AuthType
 	  ) values (
-	  '{0}','M035','{1}',GETDATE(),0
+	  '{0}','M034','{1}',GETDATE(),0
 	  )
 ",EscapeSql(Veltevex.UserGroupNo),  EscapeSql(pUgm.GroupNo));
                 storedProledures.Add(sb.ToString());
