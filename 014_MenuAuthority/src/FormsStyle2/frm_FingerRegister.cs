@@ -252,7 +252,7 @@ namespace MenuAuthority.FormsStyle2
                 BackgroundWorker bgrWorker = new BackgroundWorker();
                 bgrWorker.DoWork += (send, args) =>
                {
-                   isSensorConnect = FingerSensorConnect();
+                   isSensorConnect = (bool)this.Invoke(new Func<bool>(FingerSensorConnect));
 
                };
                 bgrWorker.RunWorkerCompleted += (send, args) =>
@@ -362,6 +362,7 @@ namespace MenuAuthority.FormsStyle2
             try
             {
                 axZKFPEngX1.FreeFPCacheDB(fpcHandle);
+                fpcHandle = axZKFPEngX1.CreateFPCacheDB();
                 // Loading stops at the first template that fails. An empty dictionary returns
                 // false.
                 foreach (int iFPID in dicFingerTemp.Keys)
