@@ -79,16 +79,22 @@ public class ScreenTests
     }
 
     [Fact]
-    public void A_reset_password_is_1234_and_a_deleted_user_loses_its_groups()
+    public void A_reset_password_is_new_and_shown_and_a_deleted_user_loses_its_groups()
     {
         Station.User("mt-reset", "pw", "default");
+        string shown;
         using (var screen = new frm_User())
         {
             screen.Show();
             var grid = Ui.Find<DataGridView>(screen, "dgvUser");
             Ui.Select(grid, "UserName", "mt-reset");
+            Ui.Start();
+            Ui.Messages.Clear();
             Ui.Menu(grid, "tsmiUserResetPwd");
-            Assert.True(LogIn("mt-reset", "1234"));
+            shown = Ui.Messages.Last().Split('\n').Last().Trim();
+            Assert.Equal(12, shown.Length);
+            Assert.False(LogIn("mt-reset", "1234"));
+            Assert.True(LogIn("mt-reset", shown));
 
             Ui.Answer = DialogResult.No;
             Ui.Select(grid, "UserName", "mt-reset");
@@ -99,7 +105,7 @@ public class ScreenTests
             Assert.DoesNotContain("mt-reset", Names(grid, "UserName"));
         }
         Assert.Equal(0, Station.Count("select count(*) from t_SYS_UserGroupMapping where UserName='mt-reset'"));
-        Assert.Equal(new[] { "密码重设成功", "确定删除用户[mt-reset]?", "确定删除用户[mt-reset]?", "删除成功" }, Ui.Messages);
+        Assert.Equal(new[] { "密码重设成功" + System.Environment.NewLine + shown, "密码错误", "确定删除用户[mt-reset]?", "确定删除用户[mt-reset]?", "删除成功" }, Ui.Messages);
     }
 
     [Fact]

@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Data;
 using System.Drawing;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Windows.Forms;
 
 namespace MenuAuthority.FormsStyle2
@@ -185,7 +186,7 @@ namespace MenuAuthority.FormsStyle2
                     return;
                 }
 
-                string newPwd = "1234";
+                string newPwd = _NewPassword();
                 string uName = dgvUser.SelectedRows[0].Cells["UserName"].Value.ToString().Trim();
 
                 bool IsSuccess = bu.ResetPassword(uName, Common.Veltevex.md5(newPwd));
@@ -193,7 +194,7 @@ namespace MenuAuthority.FormsStyle2
                 {
                     string msg = this.GetWordTextByCode("W0645");
                     if (msg == null) msg = "密码重设成功";
-                    MessageBox.Show(msg);
+                    MessageBox.Show(msg + Environment.NewLine + newPwd);
                     this._AddCompleteUser(uName);
                 }
                 else
@@ -207,6 +208,22 @@ namespace MenuAuthority.FormsStyle2
             {
                 MessageBox.Show(ex.ToString());
             }
+        }
+
+        private static string _NewPassword()
+        {
+            const string chars = "ABCDEFGHJKLMNPQRSTUVWXYZabcdefghijkmnpqrstuvwxyz23456789";
+            byte[] buf = new byte[12];
+            using (RNGCryptoServiceProvider rng = new RNGCryptoServiceProvider())
+            {
+                rng.GetBytes(buf);
+            }
+            char[] res = new char[buf.Length];
+            for (int i = 0; i < buf.Length; i++)
+            {
+                res[i] = chars[buf[i] % chars.Length];
+            }
+            return new string(res);
         }
 
         private void dgvUser_CellMouseDown(object sender, DataGridViewCellMouseEventArgs e)
