@@ -35,7 +35,7 @@ namespace Opc.Ua.Reference.Client.Log
         /// 单例
         /// </summary>
         static Log _instance = new Log();
-        object lockHelper = new object();
+        static object lockHelper = new object();
         /// <summary>
         /// This is the base folder beside the executable, and each log type adds its own subfolder
         /// under it.
@@ -81,7 +81,10 @@ namespace Opc.Ua.Reference.Client.Log
                 // (yyyy-MM-dd.log).
                 subLogPath += DateTime.Now.ToString("yyyyMM") + @"\";
                 string fileName = DateTime.Now.ToString("yyyy-MM-dd") + ".log";
-                new FilesOperation().SaveFile(subLogPath, fileName, LogStr);
+                lock (lockHelper)
+                {
+                    new FilesOperation().SaveFile(subLogPath, fileName, LogStr);
+                }
             }
             catch { }
         }
@@ -117,7 +120,10 @@ namespace Opc.Ua.Reference.Client.Log
                 subLogPath += DateTime.Now.ToString("yyyyMM") + @"\";
                 // With LogFileName "G1" the file is named "G1_yyyy-MM-dd.log".
                 string fileName = $"{LogFileName}_{DateTime.Now.ToString("yyyy-MM-dd")}.log";
-                new FilesOperation().SaveFile(subLogPath, fileName, LogStr);
+                lock (lockHelper)
+                {
+                    new FilesOperation().SaveFile(subLogPath, fileName, LogStr);
+                }
             }
             catch { }
         }
