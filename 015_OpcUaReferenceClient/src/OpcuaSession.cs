@@ -37,6 +37,8 @@ namespace Opc.Ua.Reference.Client
 
         private NodeId m_rootId;
 
+        private uint m_sessionTimeout;
+
         /// <summary>
         /// opc ua 配置
         /// </summary>
@@ -132,6 +134,10 @@ namespace Opc.Ua.Reference.Client
         {
             try
             {
+                m_sessionTimeout = sessionTimeout;
+                //Browse
+                m_rootId = ObjectIds.ObjectsFolder;
+                m_referenceTypeIds = new NodeId[] { ReferenceTypeIds.HierarchicalReferences };
                 this.opcuaConfig = opcuaConfig;
                 this.server = server;
             }
@@ -323,6 +329,7 @@ namespace Opc.Ua.Reference.Client
 
                 // check if unprocessed results exist.
                 nodesToBrowse = unprocessedOperations;
+                unprocessedOperations = new BrowseDescriptionCollection();
             }
 
             return allChildren;
@@ -427,7 +434,7 @@ namespace Opc.Ua.Reference.Client
                 false,
                 !DisableDomainCheck, 
                 string.IsNullOrEmpty(SessionName) ? this.opcuaConfig.config.ApplicationName : SessionName,
-                sessionTimeout == 0 ? DefaultSessionTimeout : sessionTimeout,
+                sessionTimeout == 0 ? (m_sessionTimeout == 0 ? DefaultSessionTimeout : m_sessionTimeout) : sessionTimeout,
                 UserIdentity, PreferredLocales);
 
             this.m_session = session;
@@ -454,7 +461,7 @@ namespace Opc.Ua.Reference.Client
 
             Session session = await Session.Create(opcuaConfig.config, endpoint, false, !DisableDomainCheck,
              string.IsNullOrEmpty(this.SessionName) ? opcuaConfig.config.ApplicationName : this.SessionName,
-             sessionTimeout == 0 ? DefaultSessionTimeout : sessionTimeout, UserIdentity, PreferredLocales);
+             sessionTimeout == 0 ? (m_sessionTimeout == 0 ? DefaultSessionTimeout : m_sessionTimeout) : sessionTimeout, UserIdentity, PreferredLocales);
 
             m_session = session;
             // when server's keep alive event happens.
