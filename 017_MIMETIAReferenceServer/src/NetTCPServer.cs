@@ -68,13 +68,17 @@ namespace MIMETIA.Reference.Server
         private void Acceptor(IAsyncResult o)
         {
             TcpListener server = o.AsyncState as TcpListener;
+            bool accepting = false;
             try
             {
                 // 返回一個和Client通信的Scoket物件。
                 NETServerClient newClient = new NETServerClient(this.subDevices);
                 // The client is listed and its disconnect handler attached before the socket is
                 // taken, so a disconnect raised once ActionRun starts still finds it in the list.
-                this.lstClient.Add(newClient);
+                lock (this.lstClient)
+                {
+                    this.lstClient.Add(newClient);
+                }
                 newClient.NetDisConnect += new NETServerClient.ConnectChangeEventArgs(this.NewClient_NetDisConnect);
                 // 開始接收來自Client的連線請求，使用非同步的方式接收，不會堵塞主線程。
                 newClient.TcpClient = server.EndAcceptTcpClient(o);
@@ -83,9 +87,13 @@ namespace MIMETIA.Reference.Server
                 // Re-arm the accept before pruning, so a failure in the prune cannot stop the
                 // server from taking new clients.
                 server.BeginAcceptTcpClient(new AsyncCallback(this.Acceptor), server);
+                accepting = true;
                 // Drops clients whose socket is gone; the one just accepted stays because
                 // EndAcceptTcpClient has already set its TcpClient.
-                this.lstClient.RemoveAll(c => c.TcpClient == null || c.TcpClient.Client.Connected == false);
+                lock (this.lstClient)
+                {
+                    this.lstClient.RemoveAll(c => c.TcpClient == null || c.TcpClient.Client.Connected == false);
+                }
             }
             catch (ObjectDisposedException ex)
             {
@@ -96,6 +104,17 @@ namespace MIMETIA.Reference.Server
             {
                 ILog log_ = Log.GetIns();
                 log_.WriteErrorLog(ee, Log.LogType.Modbus);
+                if (!accepting)
+                {
+                    try
+                    {
+                        server.BeginAcceptTcpClient(new AsyncCallback(this.Acceptor), server);
+                    }
+                    catch (Exception ex)
+                    {
+                        log_.WriteErrorLog(ex, Log.LogType.Modbus);
+                    }
+                }
             }
         }
 
@@ -108,7 +127,10 @@ namespace MIMETIA.Reference.Server
             {
                 // Prunes by socket state rather than by sender, so any other dead clients are
                 // removed in the same pass.
-                this.lstClient.RemoveAll(c => c.TcpClient == null || c.TcpClient.Client.Connected == false);
+                lock (this.lstClient)
+                {
+                    this.lstClient.RemoveAll(c => c.TcpClient == null || c.TcpClient.Client.Connected == false);
+                }
             }
             catch (Exception ee)
             {
@@ -215,6 +237,11 @@ namespace MIMETIA.Reference.Server
         {
             try
             {
+                if (this.tcpsever != null)
+                {
+                    this.tcpsever.Stop();
+                }
+
                 // 斷開SubDeviceServer連線
                 foreach (ISubDevice sub in this.subDevices)
                 {
@@ -228,17 +255,20 @@ namespace MIMETIA.Reference.Server
                     }
                 }
 
-                foreach (NETServerClient client in lstClient)
+                lock (this.lstClient)
                 {
-                    if (client != null)
+                    foreach (NETServerClient client in lstClient)
                     {
-                        client.Dispose();
+                        if (client != null)
+                        {
+                            client.Dispose();
+                        }
                     }
-                }
 
-                // Runs after every client is disposed, so clients whose socket is closed or null
-                // are removed from the list.
-                this.lstClient.RemoveAll(c => c.TcpClient == null || c.TcpClient.Client.Connected == false);
+                    // Runs after every client is disposed, so clients whose socket is closed or null
+                    // are removed from the list.
+                    this.lstClient.RemoveAll(c => c.TcpClient == null || c.TcpClient.Client.Connected == false);
+                }
             }
             catch (Exception ee)
             {
