@@ -91,10 +91,13 @@ namespace FormSystem.BLL
                     {
                         new D_BucketStockAdjust().BucketStockWorkOrder(WorkOrderNo, Flag);
                     }
-                    catch (Exception) { }
+                    catch (Exception) { throw; }
                 };
+                // The completion handler shows any error from the background work.
                 bkg.RunWorkerCompleted += (send, args) =>
                 {
+                    if (args.Error != null)
+                        System.Windows.Forms.MessageBox.Show(args.Error.Message);
                 };
 
                 bkg.RunWorkerAsync();
