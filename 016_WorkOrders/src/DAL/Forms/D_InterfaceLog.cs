@@ -27,10 +27,9 @@ namespace WorkOrders.DAL.Forms
                 if (!string.IsNullOrWhiteSpace(interfaceLogModel.IFCode))
                     sb.AppendLine(string.Format(" and IFCode='{0}'", interfaceLogModel.IFCode.Replace("'", "''")));
                 // The span applies only when both bounds are given, and both ends are inclusive.
-                // The times are written in the current culture's format, so SQL Server must be
-                // able to parse that text.
+                // The times are written as yyyy-MM-dd HH:mm:ss whatever the current culture.
                 if (!string.IsNullOrWhiteSpace(interfaceLogModel.CreateTimeFrom.ToString()) && !string.IsNullOrWhiteSpace(interfaceLogModel.CreateTimeTo.ToString()))
-                    sb.AppendLine(string.Format(" and (CreateTime >='{0}' and CreateTime <='{1}') ",
+                    sb.AppendLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, " and (CreateTime >='{0:yyyy-MM-dd HH:mm:ss}' and CreateTime <='{1:yyyy-MM-dd HH:mm:ss}') ",
                         interfaceLogModel.CreateTimeFrom,
                         interfaceLogModel.CreateTimeTo));
                 if (Veltevex.IntegratedDbMode)
