@@ -117,7 +117,7 @@ namespace FormSystem.Forms
                     string vText = item.ChildNodes[t].InnerText;
                     if (!string.IsNullOrEmpty(vText))
                     {
-                        vBodyW += Convert.ToDouble(vText.Replace("cm", ""));
+                        vBodyW += Convert.ToDouble(vText.Replace("cm", ""), System.Globalization.CultureInfo.InvariantCulture);
                     }
                 }
             }
@@ -129,7 +129,7 @@ namespace FormSystem.Forms
                     // child order in the template.
                     if (node.ChildNodes[5] != null)
                     {
-                        node.ChildNodes[5].InnerText = $"{vBodyW}cm";
+                        node.ChildNodes[5].InnerText = vBodyW.ToString(System.Globalization.CultureInfo.InvariantCulture) + "cm";
                     }
                 }
             }

@@ -40,6 +40,11 @@ namespace FormSystem.Forms
         /// </summary>
         List<String> randNameLsit = new List<string>();
         /// <summary>
+        /// One generator for all GetColName calls on this form instance, so names drawn within the
+        /// same clock tick still differ.
+        /// </summary>
+        readonly Random colNameRand = new Random();
+        /// <summary>
         /// 称量记录
         /// </summary>
         public frm_Rpt_RdlcWeighingRecordExport()
@@ -324,13 +329,9 @@ namespace FormSystem.Forms
             string[] allCharArray = "a,b,c,d,e,f,g,h,i,j,k,l,m,n,o,p,q,r,s,t,u,v,w,x,y,z".Split(',');
             string RandomCode = "";
             int temp = -1;
-            Random rand = new Random();
+            Random rand = colNameRand;
             for (int i = 0; i < codeCount; i++)
             {
-                if (temp != -1)
-                {
-                    rand = new Random(temp * i * ((int)DateTime.Now.Ticks));
-                }
                 int t = rand.Next(allCharArray.Length - 1);
                 while (temp == t)
                 {

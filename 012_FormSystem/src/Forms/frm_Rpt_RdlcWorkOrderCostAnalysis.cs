@@ -27,6 +27,11 @@ namespace FormSystem.Forms
         /// while this form exists.
         /// </summary>
         List<string> randNameLsit = new List<string>();
+        /// <summary>
+        /// One generator for all GetColName calls on this form instance, so names drawn within the
+        /// same clock tick still differ.
+        /// </summary>
+        readonly Random colNameRand = new Random();
         public frm_Rpt_RdlcWorkOrderCostAnalysis()
         {
             InitializeComponent();
@@ -102,7 +107,7 @@ namespace FormSystem.Forms
                     var itemText = xn.ChildNodes[j].InnerText;
                     if (!string.IsNullOrEmpty(itemText))
                     {
-                        tableWidth += Convert.ToDouble(itemText.Replace("cm", ""));
+                        tableWidth += Convert.ToDouble(itemText.Replace("cm", ""), System.Globalization.CultureInfo.InvariantCulture);
                     }
                 }
             }
@@ -114,7 +119,7 @@ namespace FormSystem.Forms
                 // returns null instead of throwing, so the title is left unsized then.
                 if (xn.Attributes["Name"].Value == "Textbox11" && xn.ChildNodes[5] != null)
                 {
-                    xn.ChildNodes[5].InnerText = tableWidth + "cm";
+                    xn.ChildNodes[5].InnerText = tableWidth.ToString(System.Globalization.CultureInfo.InvariantCulture) + "cm";
                 }
             }
             #endregion
@@ -202,13 +207,9 @@ namespace FormSystem.Forms
             string[] charList = "a,b,c,d,e,f,g,h,i,j,k,l,m,n,o,p,q,r,s,t,u,v,w,x,y,z".Split(',');
             string RandomCode = "";
             int temp = -1;
-            Random rand = new Random();
+            Random rand = colNameRand;
             for (int i = 0; i < codeCount; i++)
             {
-                if (temp != -1)
-                {
-                    rand = new Random(temp * i * ((int)DateTime.Now.Ticks));
-                }
                 int t = rand.Next(charList.Length - 1);
                 while (temp == t)
                 {
