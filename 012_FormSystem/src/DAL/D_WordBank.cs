@@ -316,13 +316,13 @@ namespace FormSystem.DAL
                 var db = new DB();
 
                 var sbSQL = new StringBuilder();
-                // Users with no group mapping are excluded too, because a null UserGroupNo fails
-                // the inequality; distinct removes users listed in several groups.
+                // Users with no group mapping are kept, with a null UserGroupNo; distinct removes
+                // users listed in several groups.
                 sbSQL.AppendLine(@"
     select distinct t1.UserName from t_sys_user t1
     left join t_SYS_UserGroupMapping t2 
     on t1.UserName=t2.UserName
-    where t2.UserGroupNo != 'sa'
+    where (t2.UserGroupNo is null or t2.UserGroupNo != 'sa')
 ");
 
                 return db.ExecuteDataTable(sbSQL.ToString());
