@@ -11,10 +11,10 @@ namespace RedisService
     internal class FilesOperation
     {
         /// <summary>
-        /// One lock per instance, so it only serialises writes made through the same FilesOperation
-        /// object; each Log.WriteLog call creates a fresh instance.
+        /// One lock for every instance, so writes from Log.WriteLog calls on different threads, each
+        /// through a fresh instance, take turns.
         /// </summary>
-        private object lockHelper = new object();
+        private static object lockHelper = new object();
 
         /// <summary>
         /// 保存文件
