@@ -142,6 +142,11 @@ namespace ControllerSetting.Tests
             form.WriteRedisPLCValue(devices);
 
             Assert.Equal(new[] { "0", "25", "-15" }, devices.Select(d => d.Value));
+
+            // 1 and 0, which the check lets through for a BOOL, are written as they are.
+            devices[0].Value = "1";
+            form.WriteRedisPLCValue(devices.Take(1).ToList());
+            Assert.Equal("1", devices[0].Value);
         }
 
         [Fact]

@@ -53,7 +53,7 @@ public class BaseDataTests
     [Fact]
     public void A_shift_line_is_refused_for_a_name_or_group_already_there_and_for_times_that_overlap_or_pass_24_hours()
     {
-        Data.Exec("insert into t_BAS_Groups(GroupNo) values('BD-GA'),('BD-GB'),('BD-GC')");
+        Data.Exec("insert into t_BAS_Groups(GroupNo) values('BD-GA'),('BD-GB'),('BD-GC'),('BD-GD')");
         Data.Exec("insert into t_BAS_ShiftsEntry(ShiftGuid,ShiftName,StartTime,EndTime,StartTimeMinutes,EndTimeMinutes,IsMorrow,GroupNo) values('bd-shift','Day','08:00','16:00',480,960,0,'BD-GA')");
         using (var form = new frm_ShiftEntryAdd(new ShiftsModel { GUID = "bd-shift", ShiftNo = "BD" }, "xx-Dialogs"))
         {
@@ -87,6 +87,9 @@ public class BaseDataTests
             Assert.Equal(new[] { "班次时间段已超出24小时" }, add("Night", 0, 9, true, "BD-GC"));
             Assert.Equal(new[] { "该BD-GB已存在,无法重复增加!" }, add("Night", 0, 8, true, "BD-GB"));
             Assert.Empty(add("Night", 0, 8, true, "BD-GC"));
+            Assert.Equal(2, added);
+            // 06:00 to 08:00 starts before the day's first start, so the shift would span 26 hours.
+            Assert.Equal(new[] { "班次时间段已超出24小时" }, add("Early", 6, 8, false, "BD-GD"));
             Assert.Equal(2, added);
 
             var lines = Data.Rows("select ShiftName,StartTime,EndTime,StartTimeMinutes,EndTimeMinutes,IsMorrow,GroupNo from t_BAS_ShiftsEntry where ShiftGuid='bd-shift' order by id")

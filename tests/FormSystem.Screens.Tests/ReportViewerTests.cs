@@ -201,6 +201,7 @@ public class ReportViewerTests
         WorkOrder("BT");
         Ui.Exec("insert into t_SYS_AlarmLog(WorkOrderNo,Batch,AlarmGroup,AlarmCode,AlarmMsg) values('BT-WO',1,'G1','A01','overweight')");
         Ui.Exec("insert into t_MFG_WeighingRecord(WorkOrderNo,Batch,ChannelNo,MaterialNo,WeighingValue) values('BT-WO',1,'BT-01','BT-P',0.5)");
+        Ui.Exec("insert into t_MFG_WeighingRecord(WorkOrderNo,Batch,ChannelNo,MaterialNo,WeighingValue,IsValid) values('BT-WO',1,'BT-01','BT-P',0.4,0)");   // redone
         var rm = new ReportsModel { WorkOrderNo = "BT-WO", Batch = 1 };
         var b = new B_BatchReport();
         // GetWeighingRecord declares a T-SQL variable, which the stand-in cannot run: its columns.

@@ -247,6 +247,7 @@ public class LibraryJobTests
         Exec("insert into t_BAS_Buckets(MachineID,MachineCode,BucketGroup,BucketNo,PartNo) values(0,0,'A','SA-02','SA-P')");
         Exec("insert into t_BAS_BucketStock(MaterialNo,BucketNo,Qty,SignedQty,Validflag) values('SA-P','SA-02',4,4,1)");
         Exec("insert into t_BAS_BucketStock(MaterialNo,BucketNo,Qty,SignedQty,Validflag) values('SA-P','SA-02',1,-1,1)");
+        Exec("insert into t_BAS_MaterialBarcode(Barcode,MaterialNo,UnitBarcodeWeight,BeUsed) values('SA-BC','SA-P',0.25,0)");   // scanned, not weighed
         Assert.Equal(3000m, Dec(Row(b.GetBucketStock(), "BucketNo", "SA-02")["Qty"]));
 
         DateTime from = DateTime.Now.AddMinutes(-5);
@@ -256,6 +257,7 @@ public class LibraryJobTests
         Assert.True(b.BucketStockWorkOrder("SA-WO", 0));   // runs in the background
         for (int i = 0; i < 50 && Count("select count(id) from t_BAS_BucketStockWorkOrder where WorkOrderNo='SA-WO'") == 0; i++) System.Threading.Thread.Sleep(100);
         Assert.Equal(3m, Dec(db.ExecuteScalar("select Qty from t_BAS_BucketStockWorkOrder where WorkOrderNo='SA-WO' and Flag=0 and MaterialNo='SA-P'")));
+        Assert.Equal(0.25m, Dec(db.ExecuteScalar("select Qty from t_BAS_BucketStockWorkOrder where WorkOrderNo='SA-WO' and Flag=2 and MaterialNo='SA-P'")));
     }
 
     [Fact]
@@ -299,6 +301,14 @@ public class LibraryJobTests
         var dt = new B_InterfaceLog().GetInterfaceLog(new InterfaceLogModel { IFType = "IF-T", IFCode = "B" });
         Assert.Equal("Failed", Assert.Single(dt.Rows.Cast<DataRow>())["IFState"]);
         Assert.Equal(2, new B_InterfaceLog().GetInterfaceLog(new InterfaceLogModel { IFType = "IF-T" }).Rows.Count);
+        // A date range under a day-first culture.
+        var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal(2, new B_InterfaceLog().GetInterfaceLog(new InterfaceLogModel { IFType = "IF-T", CreateTimeFrom = DateTime.Now.AddMinutes(-5), CreateTimeTo = DateTime.Now.AddMinutes(5) }).Rows.Count);
+        }
+        finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
     }
 
     [Fact]
@@ -317,11 +327,13 @@ public class LibraryJobTests
 
         Exec("insert into t_sys_user(UserName) values('wb-op')");
         Exec("insert into t_sys_user(UserName) values('wb-sa')");
+        Exec("insert into t_sys_user(UserName) values('wb-none')");   // in no group
         Exec("insert into t_SYS_UserGroupMapping(UserName,UserGroupNo) values('wb-op','OP')");
         Exec("insert into t_SYS_UserGroupMapping(UserName,UserGroupNo) values('wb-sa','sa')");
         var users = new B_WordBank().GetUser().AsEnumerable().Select(r => r["UserName"].ToString()).ToList();
         Assert.Contains("wb-op", users);
         Assert.DoesNotContain("wb-sa", users);
+        Assert.Contains("wb-none", users);
     }
 
     [Fact]
@@ -349,6 +361,9 @@ public class LibraryJobTests
         Assert.Equal(20m, Dec(p["Speed2"]));
         b.SaveBucketParamSetting(new List<MachineParametersModel> { new MachineParametersModel { id = Convert.ToInt32(p["pid"]), Speed2 = 30, Speed3 = 5, Inching = 0.5m, DropDiff = 0.1m, Tolerance = 0.2m } });
         Assert.Equal(0.03m, Dec(db.ExecuteScalar("select Speed2 from t_BAS_MachineParameter where id=@p0", p["pid"])));
+        // Values left empty are saved empty.
+        b.SaveBucketParamSetting(new List<MachineParametersModel> { new MachineParametersModel { id = Convert.ToInt32(p["pid"]), Speed2 = 30 } });
+        Assert.Equal(DBNull.Value, db.ExecuteScalar("select Speed3 from t_BAS_MachineParameter where id=@p0", p["pid"]));
     }
 
     [Fact]

@@ -17,7 +17,7 @@ namespace Plc.Tests
             .Descendants("Device").First().Attribute("RemotePort").Value);
 
         public PlcStandIn Plc = new PlcStandIn(PlcPort);
-        public readonly NetTCPServer Server = new NetTCPServer();
+        public NetTCPServer Server = new NetTCPServer();
 
         public void Dispose()
         {
@@ -148,6 +148,19 @@ namespace Plc.Tests
                 Assert.Equal(new byte[] { 1, 1, 3, 0, 7, 0 }, r.Take(6));
 
                 Assert.Equal(new byte[] { 2, 1, 3, 0, 7, 10 }, Exchange(client, 6, 2, 1, 3, 0, 9, 0, 0, 0, 1));
+            }
+        }
+
+        [Fact]
+        public void A_disposed_server_takes_no_more_clients_and_lets_go_of_its_port()
+        {
+            chain.Server.Dispose();
+            Assert.Throws<SocketException>(() => Connect().Dispose());
+            chain.Server = new NetTCPServer();
+            chain.Plc["D100"] = 4321;
+            using (TcpClient client = Connect())
+            {
+                Assert.Equal(4321, BitConverter.ToInt16(Exchange(client, 2 + 8, 1, 1, 3, 0), 8));
             }
         }
 

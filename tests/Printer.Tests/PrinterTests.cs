@@ -171,6 +171,13 @@ public class PrinterTests
 
         NextNum();
         Assert.Equal(new[] { "Order: " + order, "Order: " + order }, Labels(mark, 2).Select(l => Texts(l)[0]));
+
+        // Content that is no list of jobs is passed over, and polling goes on.
+        db14.UpdateHashValue("PrintBarCode", "content", "no jobs");
+        NextNum();
+        Thread.Sleep(1000);
+        Queue(Batch(order + "B", 5, Weighing(1, 0.010m)));
+        Assert.Equal("Order: " + order + "B", Texts(Labels(mark, 3).Last())[0]);
     }
 
     [Fact]
