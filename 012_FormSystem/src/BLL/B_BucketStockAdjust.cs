@@ -32,12 +32,13 @@ namespace FormSystem.BLL
         {
             try
             {
-                // Save errors are only logged, so the caller is not told when a save fails.
+                // Save errors are logged and then passed on to the caller.
                 new D_BucketStockAdjust().SaveBucketStockAdjustment(lt);
             }
             catch(Exception ex)
             {
                 Log.GetIns().WriteErrorLog(ex, Log.LogType.Task);
+                throw;
             }
         }
 
@@ -90,10 +91,13 @@ namespace FormSystem.BLL
                     {
                         new D_BucketStockAdjust().BucketStockWorkOrder(WorkOrderNo, Flag);
                     }
-                    catch (Exception) { }
+                    catch (Exception) { throw; }
                 };
+                // The completion handler shows any error from the background work.
                 bkg.RunWorkerCompleted += (send, args) =>
                 {
+                    if (args.Error != null)
+                        System.Windows.Forms.MessageBox.Show(args.Error.Message);
                 };
 
                 bkg.RunWorkerAsync();

@@ -6,6 +6,7 @@ using Microsoft.Reporting.WinForms;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -38,6 +39,11 @@ namespace FormSystem.Forms
         /// 生成的随机数
         /// </summary>
         List<String> randNameLsit = new List<string>();
+        /// <summary>
+        /// One generator for all GetColName calls on this form instance, so names drawn within the
+        /// same clock tick still differ.
+        /// </summary>
+        readonly Random colNameRand = new Random();
         /// <summary>
         /// 称量记录
         /// </summary>
@@ -199,7 +205,7 @@ namespace FormSystem.Forms
                     var widthStr = TablixNode.ChildNodes[j].InnerText;
                     if (!string.IsNullOrEmpty(widthStr))
                     {
-                        width += Convert.ToDouble(widthStr.Replace("cm", ""));
+                        width += Convert.ToDouble(widthStr.Replace("cm", ""), CultureInfo.InvariantCulture);
                     }
                 }
             }
@@ -213,7 +219,7 @@ namespace FormSystem.Forms
                 {
                     if (textNode.ChildNodes[5] != null)
                     {
-                        textNode.ChildNodes[5].InnerText = width + "cm";
+                        textNode.ChildNodes[5].InnerText = width.ToString(CultureInfo.InvariantCulture) + "cm";
                     }
                 }
             }
@@ -323,13 +329,9 @@ namespace FormSystem.Forms
             string[] allCharArray = "a,b,c,d,e,f,g,h,i,j,k,l,m,n,o,p,q,r,s,t,u,v,w,x,y,z".Split(',');
             string RandomCode = "";
             int temp = -1;
-            Random rand = new Random();
+            Random rand = colNameRand;
             for (int i = 0; i < codeCount; i++)
             {
-                if (temp != -1)
-                {
-                    rand = new Random(temp * i * ((int)DateTime.Now.Ticks));
-                }
                 int t = rand.Next(allCharArray.Length - 1);
                 while (temp == t)
                 {
