@@ -260,14 +260,13 @@ namespace FormSystem.Forms
             string[] allChar = "a,b,c,d,e,f,g,h,i,j,k,l,m,n,o,p,q,r,s,t,u,v,w,x,y,z".Split(',');
             string RandomCode = "";
             int temp = -1;
-            Random rand = colNameRand;
             for (int i = 0; i < codeCount; i++)
             {
-                int t = rand.Next(allChar.Length - 1);
+                int t = colNameRand.Next(allChar.Length - 1);
 
                 while (temp == t)
                 {
-                    t = rand.Next(allChar.Length - 1);
+                    t = colNameRand.Next(allChar.Length - 1);
                 }
                 temp = t;
                 RandomCode += allChar[t];

@@ -329,13 +329,12 @@ namespace FormSystem.Forms
             string[] allCharArray = "a,b,c,d,e,f,g,h,i,j,k,l,m,n,o,p,q,r,s,t,u,v,w,x,y,z".Split(',');
             string RandomCode = "";
             int temp = -1;
-            Random rand = colNameRand;
             for (int i = 0; i < codeCount; i++)
             {
-                int t = rand.Next(allCharArray.Length - 1);
+                int t = colNameRand.Next(allCharArray.Length - 1);
                 while (temp == t)
                 {
-                    t = rand.Next(allCharArray.Length - 1);
+                    t = colNameRand.Next(allCharArray.Length - 1);
                 }
                 temp = t;
                 RandomCode += allCharArray[t];
