@@ -244,9 +244,9 @@ namespace BaseData
                 // while an end of 1920 passes.
                 if (dtShiftEntrys.Rows.Count > 0)
                 {
-                    var c = Math.Min(StartTimeM, Convert.ToInt32(dtShiftEntrys.AsEnumerable().Min(a => a.Field<int>("StartTimeMinutes"))));
-                    var maxEnd = Math.Max(EndTimeM, Convert.ToInt32(dtShiftEntrys.AsEnumerable().Max(a => a.Field<int>("EndTimeMinutes"))));
-                    if ((maxEnd - Convert.ToInt32(c)) > 1440)
+                    var minStart = Math.Min(StartTimeM, dtShiftEntrys.AsEnumerable().Min(a => a.Field<int>("StartTimeMinutes")));
+                    var maxEnd = Math.Max(EndTimeM, dtShiftEntrys.AsEnumerable().Max(a => a.Field<int>("EndTimeMinutes")));
+                    if ((maxEnd - minStart) > 1440)
                     {
                         message = FormSystem.Common.Veltevex.GetWordByCode("W0923");
 
