@@ -100,7 +100,7 @@ namespace MIMETIA.Reference.Server
         {
             try
             {
-                while ((ComCode == EComCode.Scription || !IsReceive) && TcpClient != null && TcpClient.Connected)
+                while (TcpClient != null && TcpClient.Connected)
                 {
                     try
                     {
@@ -311,7 +311,10 @@ namespace MIMETIA.Reference.Server
             }
             catch (Exception ex)
             {
+                // A reset connection throws in EndRead: the client is let go as on a closed one.
                 Log.GetIns().WriteErrorLog(ex, Log.LogType.ServerInfo);
+                Dispose();
+                NetDisConnect?.Invoke();
             }
 
 
@@ -390,6 +393,8 @@ namespace MIMETIA.Reference.Server
         {
             try
             {
+                // The reply names this request's device: DeviceNo changes when another command arrives meanwhile.
+                Byte deviceNo = DeviceNo;
                 List<KeyValuePair<ISubNode, NodeValue>> ReadNodes = new List<KeyValuePair<ISubNode, NodeValue>>();
                 List<byte[]> listAddr = new List<byte[]>();
                 int j = 4;
@@ -480,8 +485,8 @@ namespace MIMETIA.Reference.Server
                     {
                         byte[] sendData = new byte[sendItems.Count() * 8 + 2];
 
-                        sendData[0] = (Byte)ComCode;
-                        sendData[1] = DeviceNo;
+                        sendData[0] = (Byte)EComCode.ReadData;
+                        sendData[1] = deviceNo;
                         for (int i = 0; i < sendItems.Count; i++)
                         {
                             sendItems[i].CopyTo(sendData, i * 8 + 2);
@@ -536,6 +541,7 @@ namespace MIMETIA.Reference.Server
         {
             try
             {
+                Byte deviceNo = DeviceNo;
                 List<KeyValuePair<ISubNode, NodeValue>> WriteNodes = new List<KeyValuePair<ISubNode, NodeValue>>();
                 List<byte[]> listAddr = new List<byte[]>();
                 int j = 9;
@@ -632,8 +638,8 @@ namespace MIMETIA.Reference.Server
                     {
                         byte[] sendData = new byte[sendItems.Count() * 4 + 2];
 
-                        sendData[0] = (Byte)ComCode;
-                        sendData[1] = DeviceNo;
+                        sendData[0] = (Byte)EComCode.WriteData;
+                        sendData[1] = deviceNo;
                         for (int i = 0; i < sendItems.Count; i++)
                         {
                             sendItems[i].CopyTo(sendData, i * 4 + 2);

@@ -3,7 +3,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using System.Xml.Linq;
 using MIMETIA.Reference.Server;
 using Xunit;
@@ -128,6 +130,7 @@ namespace Plc.Tests
                     Assert.Equal(new byte[] { 0, 1, 3, 0, 7, 0 }, r.Take(6));
                     return BitConverter.ToInt16(r, 8);
                 };
+                Exchange(client, 10, 1, 1, 3, 0);   // a read first: the pushes still come
                 client.GetStream().Write(new byte[] { 0, 1, 3, 0 }, 0, 4);
                 while (push() != 1111)
                 {
@@ -165,6 +168,25 @@ namespace Plc.Tests
         }
 
         [Fact]
+        public void A_reset_connection_lets_go_of_its_client()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            using (var peer = new TcpClient("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port))
+            {
+                var client = new NETServerClient(new List<MIMETIA.Interface.ISubDevice>()) { TcpClient = listener.AcceptTcpClient() };
+                var gone = new ManualResetEventSlim();
+                client.NetDisConnect += gone.Set;
+                client.ActionRun();
+                peer.Client.LingerState = new LingerOption(true, 0);   // closed with a reset
+                peer.Client.Close();
+                Assert.True(gone.Wait(5000), "no disconnect");
+                Assert.Null(client.TcpClient);
+            }
+            listener.Stop();
+        }
+
+        [Fact]
         public void A_plc_that_does_not_answer_gives_status_20()
         {
             chain.Plc.Dispose();
@@ -172,7 +194,10 @@ namespace Plc.Tests
             {
                 using (TcpClient client = Connect())
                 {
-                    Assert.Equal(new byte[] { 1, 1, 2, 0, 3, 20 }, Exchange(client, 10, 1, 1, 2, 0).Take(6));
+                    // A subscription for device 7 while the read waits: the reply still names the read of device 1.
+                    client.GetStream().Write(new byte[] { 1, 1, 2, 0 }, 0, 4);
+                    Thread.Sleep(300);
+                    Assert.Equal(new byte[] { 1, 1, 2, 0, 3, 20 }, Exchange(client, 10, 0, 7, 2, 0).Take(6));
                 }
             }
             finally
