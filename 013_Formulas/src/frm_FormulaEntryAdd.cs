@@ -87,7 +87,7 @@ namespace Formulas
                 string fWt = txtWt.Text.Trim();
                 if (string.IsNullOrEmpty(fWt) || !new Veltevex().isFloat(fWt))
                 {
-                    MessageBox.Show(Veltevex.GetWordByCode("W0026", "请输入正确格式的重量"));
+                    MessageBox.Show(Veltevex.GetWordByCode("W0047", "请输入正确格式的重量"));
                     txtWt.Focus();
                     txtWt.SelectAll();
                     return;

@@ -97,7 +97,7 @@ namespace Formulas
                 //判断料号是否已存在
                 if (bl.IsExistFormulaEntry(pm))
                 {
-                    MessageBox.Show(Veltevex.GetWordByCode("W0047", "该料号已存在,无法重复增加"));
+                    MessageBox.Show(Veltevex.GetWordByCode("W0026", "该料号已存在,无法重复增加"));
                     cbMaterial.Focus();
                     return;
                 }
