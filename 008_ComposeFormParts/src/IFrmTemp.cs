@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace ComponentParts
@@ -210,9 +211,8 @@ namespace ComponentParts
                 {
                     case "ContextMenuStrip":
                         var contextSTrip = (ContextMenuStrip)fields[i].GetValue(this);
-                        // Only top-level items are translated, and the cast assumes every item is
-                        // a ToolStripMenuItem; a separator would throw here.
-                        foreach (ToolStripMenuItem menu in contextSTrip.Items)
+                        // Only top-level menu items are translated; separators and other items are passed over.
+                        foreach (ToolStripMenuItem menu in contextSTrip.Items.OfType<ToolStripMenuItem>())
                         {
                             var strTextCode = GetWordTextByFormControlName(this.Name, menu.Name);
 
@@ -257,7 +257,7 @@ namespace ComponentParts
                     {
                         case "ContextMenuStrip":
                             var contextSTrip = (ContextMenuStrip)fields[i].GetValue(this);
-                            foreach (ToolStripMenuItem menu in contextSTrip.Items)
+                            foreach (ToolStripMenuItem menu in contextSTrip.Items.OfType<ToolStripMenuItem>())
                             {
                                 if (menu.Tag != null && menu.Tag.ToString().Trim() != "")
                                 {

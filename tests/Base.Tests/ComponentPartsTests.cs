@@ -23,7 +23,7 @@ namespace Base.Tests
             {
                 Name = "FrmTest";
                 Controls.AddRange(new Control[] { lblTitle, btnSave, lblOther });
-                cms.Items.AddRange(new ToolStripItem[] { miAdd, miDelete, miRefresh });
+                cms.Items.AddRange(new ToolStripItem[] { miAdd, new ToolStripSeparator(), miDelete, miRefresh });
                 ContextMenuStrip = cms;
             }
         }
