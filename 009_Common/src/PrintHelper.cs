@@ -213,8 +213,7 @@ namespace Common
             // This paper size comes from Width and Height, which are in hundredths of an inch. The
             // defaults of 900 by 550 give a page 9 inches wide and 5.5 inches tall.
             pDialog.Document.DefaultPageSettings.PaperSize = new PaperSize("Default", Width, Height);
-            // Margins sets the default page's margin bounds. With OriginAtMargins set, the
-            // graphics origin also moves to the margin corner.
+            // Margins sets the default page's margin bounds, where the page code starts drawing.
             pDialog.Document.DefaultPageSettings.Margins = Margins;
             pDialog.AllowCurrentPage = true;
             pDialog.AllowPrintToFile = true;
@@ -224,10 +223,9 @@ namespace Common
             // Rows for each page that overflows.
             printPreviewControl = new PrintPreviewControl();
             printPreviewControl.Document = printDocument;
-            // OriginAtMargins moves drawing coordinates to start at the margin corner. The page
-            // code still adds MarginBounds.Left and Top as well, so content is offset by the
-            // margins twice.
-            printDocument.OriginAtMargins = true;
+            // The origin stays at the page corner: the page code adds MarginBounds.Left and Top
+            // itself.
+            printDocument.OriginAtMargins = false;
 
             pageSetupDialog = new PageSetupDialog();
             pageSetupDialog.Document = printDocument;

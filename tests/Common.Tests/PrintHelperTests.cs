@@ -15,7 +15,8 @@ public class PrintHelperTests
     /// <summary>
     /// Runs the helper's document as PrintDocument.Print() does (BeginPrint, PrintPage while
     /// HasMorePages, EndPrint) with each page drawn on a bitmap, as a preview controller does.
-    /// Mono's own print loop refuses to start here: the machine has no printer.
+    /// Mono's own print loop refuses to start here: the machine has no printer. As the print
+    /// controllers of .NET do, the origin moves to the margins when OriginAtMargins is set.
     /// </summary>
     static List<Bitmap> PrintPages(PrintHelper helper)
     {
@@ -34,6 +35,7 @@ public class PrintHelperTests
             using (var g = Graphics.FromImage(page))
             {
                 g.Clear(Color.White);
+                if (doc.OriginAtMargins) g.TranslateTransform(helper.Margins.Left, helper.Margins.Top);
                 e = new PrintPageEventArgs(g, margin, new Rectangle(Point.Empty, page.Size), settings);
                 raise("OnPrintPage", e);
             }
