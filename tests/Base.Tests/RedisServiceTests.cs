@@ -76,9 +76,16 @@ namespace Base.Tests
             Assert.Equal("7", db.GetHashValue("HD300", "Value"));
             Assert.Equal("9", db.GetHashValue("HSYS1", "Value"));
 
-            // Nobody serves the read flag: after 10 s the device reports TimeOut.
+            // The system register read again from the write's result: its new value, not the old one.
+            db.UpdateHashValue("HSYS1", "Value", "10");
             var read = new ManualResetEventSlim();
             group.AsyncReadComplete += (items, h) => { result = items; read.Set(); };
+            group.AsynRead(result.Where(d => d.SystemFlag).ToList());
+            Assert.True(read.Wait(5000));
+            Assert.Equal("10", result.Single().Value);
+            read.Reset();
+
+            // Nobody serves the read flag: after 10 s the device reports TimeOut.
             group.AsynRead(devices.Take(1).ToList());
             Assert.False(read.Wait(8000));
             Assert.True(read.Wait(5000));

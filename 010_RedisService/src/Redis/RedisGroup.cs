@@ -270,11 +270,11 @@ namespace RedisService.Redis
                     ReadDeveices = DeepCopy(ItemValues) as List<Device>;
                     foreach (Device temp in ReadDeveices)
                     {
+                        temp.ResultID = OperationEnum.Default;
                         // Devices with SystemFlag set get no read trigger; their value is taken
                         // straight from the hash on the first timer tick.
                         if (!temp.SystemFlag)
                         {
-                            temp.ResultID = OperationEnum.Default;
                             DbRedis.ReadControlAddr(temp.Key);
                         }
                     }
