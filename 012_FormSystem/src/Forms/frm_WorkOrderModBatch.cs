@@ -105,6 +105,7 @@ namespace FormSystem.Forms
                 if (returnvalue == 3)//已完工
                 {
                     MessageBox.Show(Veltevex.GetWordByCode("W0115", "工单已完工,无法修改目标批次"));
+                    return;
                 }
                 else if (returnvalue == 2) //正在生产
                 {
