@@ -59,6 +59,14 @@ public class PrintTests
         // Mono's preview control prints the document itself once it paints; with no (CUPS) printer
         // here it says so in a box of its own.
         Assert.All(boxes, b => Assert.Equal("No printers are installed.", b));
+
+        // A custom size: the boxes' millimetres at the label printer's DPI (100 x 50 mm at 203 dpi halved).
+        Ui.Find<CheckBox>(form, "chkBxCustom").Checked = true;
+        Ui.Find<TextBox>(form, "txtPaperWidth").Text = "100";
+        Ui.Find<TextBox>(form, "txtPaperHeight").Text = "50";
+        List<Bitmap> custom = null;
+        Ui.Run<PrintPreviewDialog>(Ui.Find<Button>(form, "btnPreview").PerformClick, preview => custom = Pages(preview.Document));
+        Assert.Equal(new Size(399, 199), custom[0].Size);
         form.Close();
 
         var p = Assert.Single(pages);

@@ -114,10 +114,12 @@ namespace FormSystem.ReportPrint
                         pagename = "76x38";
                         break;
                 }
-                // The size comes from fixed 76 x 38 mm at 203 dpi, not from the combo or the text
-                // boxes. After truncation this gives 303 x 151.
-                int paperWidth = (int)GetPix(76, 203);
-                int paperHeight = (int)GetPix(38, 203);
+                // A custom size comes from the text boxes (mm), and with the label printer the DPI
+                // from its box; otherwise 76 x 38 mm at 203 dpi, 303 x 151 after truncation. The
+                // combo's paper sizes only name the paper.
+                double dpi = chkBxUseLabelPrinter.Checked ? double.Parse(cbPrintDPI.Text) : 203;
+                int paperWidth = (int)GetPix(chkBxCustom.Checked ? double.Parse(txtPaperWidth.Text) : 76, dpi);
+                int paperHeight = (int)GetPix(chkBxCustom.Checked ? double.Parse(txtPaperHeight.Text) : 38, dpi);
                 PrintClass_V2 print = new PrintClass_V2(this.dataGridView1, title, 5, 5, false, true, pagename, paperWidth, paperHeight);
                 print.title2 = title2;
                 print.title3 = title3;
