@@ -13,8 +13,8 @@ namespace CommonControl.UserClass
         [DllImport("gdi32")]
         private static extern int DeleteObject(IntPtr o);
         /// <summary>
-        /// Saves the bitmap to memory in its own format and decodes it again. On any exception, the
-        /// image created at the start is returned as it is.
+        /// Saves the bitmap to memory in its own format and decodes it again. On any exception it
+        /// returns null, as BitmapToBitmapSource does.
         /// </summary>
         public static BitmapImage BitmapToBitmapImage(Bitmap bitmap)
         {
@@ -35,6 +35,7 @@ namespace CommonControl.UserClass
             }
             catch
             {
+                bi = null;
             }
             return bi;
         }
