@@ -216,7 +216,7 @@ namespace MIMETIA.Mitsubishi_Q
                                                 // text gives 1 only if it reads exactly "1", and 0
                                                 // otherwise.
                                                 bool Parsed = bool.TryParse(item.WriteValue == null ? "0" : item.WriteValue.ToString(), out WriteValue);
-                                                TagItem.Value = Parsed ? (WriteValue ? 1 : 0) : (item.WriteValue.ToString() == "1" ? 1 : 0);
+                                                TagItem.Value = Parsed ? (WriteValue ? 1 : 0) : (item.WriteValue?.ToString() == "1" ? 1 : 0);
                                                 netCallBack.ItemValues.Add(TagItem);
                                             }
                                             else
